@@ -1,0 +1,5 @@
+using DorneVik.LocalizationResources;
+using DorneVik.Views;
+namespace DorneVik
+{
+}

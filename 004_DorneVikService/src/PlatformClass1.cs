@@ -1,0 +1,7 @@
+namespace DorneVik.Service
+{
+    public class PlatformClass1
+    {
+        public PlatformClass1() { }
+    }
+}

@@ -1,0 +1,12 @@
+namespace DorneVik.Service
+{
+    public class Resource : global::_Microsoft.Android.Resource.Designer.Resource
+    {
+        
+        public Resource() : 
+                base()
+        {
+           
+        }
+    }
+}
