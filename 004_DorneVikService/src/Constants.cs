@@ -1,7 +1,21 @@
+using System.Reflection;
+
 namespace DorneVik.Service
 {
     static class Constants
     {
+        /// <summary>
+        /// DORNEVIK_API_HOST (for example http://127.0.0.1:5080), when set, replaces the scheme and
+        /// host of every address below.
+        /// </summary>
+        static Constants()
+        {
+            var host = Environment.GetEnvironmentVariable("DORNEVIK_API_HOST");
+            if (string.IsNullOrEmpty(host)) return;
+            foreach (var field in typeof(Constants).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                field.SetValue(null, host.TrimEnd('/') + new Uri((string)field.GetValue(null)).PathAndQuery);
+        }
+
         internal static string StaticDataURL = "https://data.vendorsoft.example/api/BusinessData/";
         
         internal static string NotificationsURL = "https://notifications.vendorsoft.example/Notifications/";

@@ -1,12 +1,15 @@
 using System.Net.Http;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
+#if ANDROID
 using Xamarin.Android.Net;
+#endif
 
 namespace DorneVik.Service
 {
     public class HttpsClientHandlerService
     {
+#if ANDROID
         public HttpMessageHandler GetPlatformMessageHandler()
         {
             return new AndroidMessageHandler
@@ -20,5 +23,6 @@ namespace DorneVik.Service
                 }
             };
         }
+#endif
     }
 }

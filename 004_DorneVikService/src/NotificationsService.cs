@@ -4,7 +4,7 @@ using DorneVik.Models;
 using System;
 using System.Threading.Tasks;
 using DorneVik.Service.Helpers;
-using static DorneVik.Service.Helpers.Constants;
+using static DorneVik.Service.Constants;
 using Newtonsoft.Json;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;

@@ -4,7 +4,7 @@ using DorneVik.Interfaces;
 using DorneVik.Models;
 using System.Threading.Tasks;
 using DorneVik.Service.Helpers;
-using static DorneVik.Service.Helpers.Constants;
+using static DorneVik.Service.Constants;
 using Newtonsoft.Json;
 using System.Linq;
 using DorneVik.Models.Helpers;

@@ -4,7 +4,7 @@ using System;
 using DorneVik.Interfaces;
 using DorneVik.Models;
 using System.Threading.Tasks;
-using static DorneVik.Service.Helpers.Constants;
+using static DorneVik.Service.Constants;
 using System.Net.Http;
 using System.Text.Json;
 using System.Net.Security;
@@ -69,6 +69,20 @@ namespace DorneVik.Service
             }            
 
             
+        }
+
+        public async Task<OTPResponseDTO> SendOTPToEmail(string email)
+        {
+            var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + SendOTPToEmailConst));
+            var restRequest = new RestRequest().AddParameter("email", email, ParameterType.QueryString);
+            try
+            {
+                return await restClient.PostAsync<OTPResponseDTO>(restRequest);
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
         }
 
         public async Task<OTPVerifyStatus> VerifyOTPSentToEmail(VerifyOTPDTO verifyOTPDTO)
