@@ -1,4 +1,3 @@
-using DorneVik.LocalizationResources;
 using DorneVik.Views;
 namespace DorneVik
 {

@@ -6,5 +6,10 @@ namespace DorneVik.Constants
         /// Address used to start a membership payment; it uses plain http.
         /// </summary>
         public static string PGUrl = "http://www.dornevik.example/Membership/InitiatePayment";
+
+        /// <summary>
+        /// SecureStorage key of the member id of the last session.
+        /// </summary>
+        public static string LastMemberId = "ID";
     }
 }

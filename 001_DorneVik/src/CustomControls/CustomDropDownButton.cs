@@ -1,6 +1,7 @@
 using System.Reflection;
-using CommunityToolkit.Maui.Alerts;
+#if ANDROID
 using Java.Security;
+#endif
 using Microsoft.Maui.Platform;
 
 
@@ -98,6 +99,7 @@ public partial class CustomDropDownButton : Border
 
     private async void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
     {
+#if ANDROID
         var context = Android.App.Application.Context;
         var inputMethodManager = context.GetSystemService(Android.Content.Context.InputMethodService) as Android.Views.InputMethods.InputMethodManager;
         if (inputMethodManager != null)
@@ -106,6 +108,7 @@ public partial class CustomDropDownButton : Border
             var windowToken = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus?.WindowToken;
             inputMethodManager.HideSoftInputFromWindow(windowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
         }
+#endif
         // A null source or an already open popup ends the tap here, so repeated taps cannot stack
         // popups; the keyboard is still hidden first.
         if (ItemSource == null || popupOpen)

@@ -1,7 +1,9 @@
 namespace DorneVik.CustomControls
 {
+#if ANDROID
 	using Android.Views;
 	using Android.Views.InputMethods;
+#endif
 	using MauiPopup;
 	using MauiPopup.Views;
 	using System;
@@ -16,7 +18,6 @@ namespace DorneVik.CustomControls
     using Microsoft.Maui.Graphics;
     using Microsoft.Maui.Storage;
 
-    [XamlFilePath("CustomControls\\CustomPickerControl.xaml")]
 	public partial class CustomPickerControl : BasePopupPage
 	{
 		private IEnumerable originalSource;
@@ -24,7 +25,6 @@ namespace DorneVik.CustomControls
 		private ObservableCollection<object> filteredSource;
 
 		private string displayMember;
-		public string SearchMember { get; }
 		public CustomPickerControl(IEnumerable itemSource, DataTemplate dataTemplate, string title, string displayMember,string searchMember,double height=300)
 		{
 			InitializeComponent();
@@ -49,12 +49,14 @@ namespace DorneVik.CustomControls
 		private void BasePopupPage_Disappearing(object sender, EventArgs e)
 		{
 			// Hides the soft keyboard left open by the search bar once the popup goes away.
+#if ANDROID
 			InputMethodManager imm = (InputMethodManager)Microsoft.Maui.MauiApplication.Current.GetSystemService(Android.Content.Context.InputMethodService);
 			if (imm != null)
 			{
 				Android.OS.IBinder token = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.CurrentFocus?.WindowToken;
 				imm.HideSoftInputFromWindow(token, 0);
 			}
+#endif
 		}
 
 		/// <summary>

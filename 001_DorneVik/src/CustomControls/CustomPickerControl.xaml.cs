@@ -2,6 +2,7 @@ using System.Collections;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using MauiPopup.Views;
+using DorneVik.Helpers;
 using Microsoft.Maui.Platform;
 
 
@@ -39,7 +40,7 @@ public partial class CustomPickerControl : BasePopupPage
         if (bindable is CustomPickerControl control)
         {
             if (control.ItemSource == null)
-                control.pickerListView.HeightRequest = 0;
+                control.pickerCollection.HeightRequest = 0;
         }
     }
 
@@ -78,14 +79,14 @@ public partial class CustomPickerControl : BasePopupPage
             this.DisplayMember = displayMember;
             this.DisplayTitle = _displayTitle;
             this.PickerHeight = pickerHeight;
-            this.pickerListView.SelectionChanged += PickerListView_SelectionChanged;
-            this.pickerListView.ItemTemplate = itemTemplate;
+            this.pickerCollection.SelectionChanged += PickerListView_SelectionChanged;
+            this.pickerCollection.ItemTemplate = itemTemplate;
             this.SearchMember = SearchBinding;
             this.EnableSearch = _enableSearch;
             // Shows missingItem only while the list's ItemsSource count is zero, so the source
             // must expose Count for the converter to run.
-            missingItem.SetBinding(IsVisibleProperty, new Binding() { Source = pickerListView,  Path = nameof(ItemSource) + ".Count", Converter = new CollectionCountTrigger() });
-            AppHelpers.ReloadDataAfterDelay(pickerListView);
+            missingItem.SetBinding(IsVisibleProperty, new Binding() { Source = pickerCollection,  Path = nameof(ItemSource) + ".Count", Converter = new CollectionCountTrigger() });
+            AppHelpers.ReloadDataAfterDelay(pickerCollection);
 
         }
     }
@@ -151,16 +152,16 @@ public partial class CustomPickerControl : BasePopupPage
     {
         // Cleared first so the list does not keep showing stale items while the new filter is
         // built.
-        pickerListView.ItemsSource = null;
+        pickerCollection.ItemsSource = null;
         // Escaped so typed characters match literally; both sides are lowercased, so "AB" matches
         // "xaby".
         var searchPattern = Regex.Escape(txtName.Text.ToLower());
         // SearchMember wins when set; otherwise DisplayMember is searched, and an item lacking
         // that property or holding a null value throws here.
         if (!string.IsNullOrEmpty(this.SearchMember))
-            pickerListView.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.SearchMember).GetValue(x).ToString().ToLower(), searchPattern)).ToList();
+            pickerCollection.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.SearchMember).GetValue(x).ToString().ToLower(), searchPattern)).ToList();
         else
-            pickerListView.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.DisplayMember).GetValue(x).ToString().ToLower(), searchPattern)).ToList();
+            pickerCollection.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.DisplayMember).GetValue(x).ToString().ToLower(), searchPattern)).ToList();
     }
 }
 public class CollectionCountTrigger : IValueConverter

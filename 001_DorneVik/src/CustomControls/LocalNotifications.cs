@@ -1,5 +1,5 @@
 using DorneVik.Models;
-using DorneVik.Services.Interface;
+using DorneVik.Interfaces;
 
 namespace DorneVik.CustomControls
 {

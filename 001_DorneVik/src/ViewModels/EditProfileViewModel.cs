@@ -61,7 +61,7 @@ namespace DorneVik.ViewModels
                 this.LoadingDataFromServer = true;
                 // BootstrapData.MemberId wins. The id saved in SecureStorage under
                 // Constants.LastMemberId is read only when BootstrapData has none.
-                this.MemberId = BootstrapData.MemberId ?? (await SecureStorage.GetAsync(Constants.LastMemberId));
+                this.MemberId = BootstrapData.MemberId ?? (await SecureStorage.GetAsync(Constants.Constants.LastMemberId));
                 var result = await CustomerService.GetEditProfileDetails(this.MemberId);
                 if (result != null)
                 {
@@ -88,9 +88,9 @@ namespace DorneVik.ViewModels
                     details.Doshams = new List<string>();
                     foreach (int i in result.Doshams)
                     {
-                        // An id with no matching choice adds a null name rather than being
+                        // An id with no matching dosham adds a null name rather than being
                         // dropped, so the list length always equals result.Doshams.
-                        details.Doshams.Add(StaticDataCache.RegReligionBusinessData.DoshamChoices.FirstOrDefault(h => h.DoshamChoicesId == i)?.Name);
+                        details.Doshams.Add(StaticDataCache.RegReligionBusinessData.Doshams.FirstOrDefault(h => h.DoshamId == i)?.Name);
                     }
 
                     details.Photos = new ObservableCollection<PhotoDto>();

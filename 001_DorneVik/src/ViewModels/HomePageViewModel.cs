@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using System.Collections.ObjectModel;
@@ -6,7 +5,6 @@ using System.Threading.Tasks;
 using DorneVik.Interfaces;
 using DorneVik.Models;
 using DorneVik.Models.Helpers;
-using DorneVik.Pages;
 
 namespace DorneVik.ViewModels
 {

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MauiPopup.Views;
@@ -8,9 +7,7 @@ using DorneVik.Models.Helpers;
 using System.Collections.ObjectModel;
 using DorneVik.Interfaces;
 using System.Timers;
-using CommunityToolkit.Maui.Core.Extensions;
 using DorneVik.Models;
-using CommunityToolkit.Maui.Core.Primitives;
 
 using DorneVik.Views;
 

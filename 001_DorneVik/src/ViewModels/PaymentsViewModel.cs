@@ -4,7 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using DorneVik.Interfaces;
 using DorneVik.Models;
 using DorneVik.Models.Helpers;
-using DorneVik.Services;
+using DorneVik.Service;
 
 namespace DorneVik.ViewModels
 {

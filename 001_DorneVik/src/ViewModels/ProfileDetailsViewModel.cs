@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using DorneVik.Interfaces;
 using DorneVik.Models;
 using DorneVik.Models.Helpers;
-using DorneVik.Services;
+using DorneVik.Service;
 
 namespace DorneVik.ViewModels
 {

@@ -4,7 +4,6 @@ using DorneVik.Constants;
 using DorneVik.Helpers;
 using DorneVik.Interfaces;
 using DorneVik.Models;
-using DorneVik.Resources.Strings;
 
 namespace DorneVik.ViewModels;
 

@@ -1,5 +1,3 @@
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Behaviors;
 using System.Net.Mail;
 using System.Text;
 using System.Timers;

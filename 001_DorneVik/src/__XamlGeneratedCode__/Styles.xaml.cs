@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls.Xaml;
 namespace __XamlGeneratedCode__;
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePathAttribute(@"Resources\Styles\Styles.xaml")]
 [global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
 [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
 public partial class __Type9A29257626B5D5C5 : global::Microsoft.Maui.Controls.ResourceDictionary
