@@ -16,17 +16,19 @@ public static class CrossFirebaseCloudMessaging
     {
         const string Key = "PushInstallToken";
 
-        public Task CheckIfValidAsync() => Task.CompletedTask;
+        /// <summary>Like the service's own check, this completes later, not at once.</summary>
+        public async Task CheckIfValidAsync() => await Task.Yield();
 
-        public Task<string> GetTokenAsync()
+        public async Task<string> GetTokenAsync()
         {
+            await Task.Yield();
             var token = Preferences.Default.Get(Key, (string)null);
             if (token == null)
             {
                 token = Guid.NewGuid().ToString("N");
                 Preferences.Default.Set(Key, token);
             }
-            return Task.FromResult(token);
+            return token;
         }
     }
 }
