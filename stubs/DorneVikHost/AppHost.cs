@@ -51,6 +51,9 @@ public sealed class AppHost : IDisposable
             var app = (Application)MauiApp.Services.GetRequiredService<IApplication>();
             Window = (Window)((IApplication)app).CreateWindow(new ActivationState(context));
             Window.Handler = new HostWindowHandler(context);
+            // The platform subscribes the window's alert manager once the window's page is shown.
+            var alertManager = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(Window);
+            alertManager.GetType().GetMethod("Subscribe")!.Invoke(alertManager, null);
             ShowCurrentContent();
             ((IWindow)Window).Created();
             ((IWindow)Window).Activated();
@@ -70,6 +73,8 @@ public sealed class AppHost : IDisposable
             if (e.PropertyName == nameof(Shell.CurrentItem)) CreateCurrentPage();
         };
         Follow(Shell);
+        Shell.Navigated += (_, _) => ShowPages();
+        Window.ModalPushed += (_, _) => ShowPages();
         foreach (var item in Shell.Items)
         {
             Follow(item);
@@ -80,11 +85,32 @@ public sealed class AppHost : IDisposable
 
     void CreateCurrentPage()
     {
-        if (Shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content) content.GetOrCreateContent();
+        try
+        {
+            if (Shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content) ShowPage(content.GetOrCreateContent());
+        }
+        catch (Exception e)
+        {
+            Loop.OnError(e);
+        }
+    }
+
+    /// <summary>A page on the screen gets a handler, as the platform gives it one.</summary>
+    void ShowPage(Page page)
+    {
+        if (page != null && page.Handler == null) page.Handler = new HostPageHandler(Window.Handler.MauiContext);
+    }
+
+    void ShowPages()
+    {
+        ShowPage(Shell.CurrentPage);
+        foreach (var modal in Shell.Navigation.ModalStack) ShowPage(modal);
     }
 
     void InstallPlatform()
     {
+        HttpCalls.Watch();
+        DependencyService.RegisterSingleton<IFontNamedSizeService>(new HostFontSizes());
         var dispatcher = new HostDispatcher(Loop);
         DispatcherProvider.SetCurrent(dispatcher);
         Essentials.SetMainThread(Loop);
@@ -106,7 +132,11 @@ public sealed class AppHost : IDisposable
         return alert.Result.Task;
     }
 
-    public string Show() => Loop.Invoke(() => Screen.Render(Shell));
+    public string Show() => Loop.Invoke(() =>
+    {
+        ShowPages();
+        return Screen.Render(Shell);
+    });
 
     /// <summary>Carries out one command, waits for the screen to settle and gives what it shows.</summary>
     public string Execute(string line)

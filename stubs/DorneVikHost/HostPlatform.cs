@@ -2,6 +2,7 @@
 // dispatcher, MainThread and the async continuations of UI code), and a window handler holding the
 // MauiContext, through which Shell makes its pages with DI and alerts reach the user.
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Internals;
@@ -58,16 +59,47 @@ public sealed class MainLoop : SynchronizationContext
         return result;
     }
 
-    /// <summary>Waits until the main thread has been idle for a moment, as a screen settles.</summary>
+    /// <summary>
+    /// Waits until no call to the server is under way and the main thread has been idle for a
+    /// moment, as a screen settles.
+    /// </summary>
     public void Settle(TimeSpan quiet, TimeSpan longest)
     {
         var until = DateTime.UtcNow + longest;
         while (DateTime.UtcNow < until)
         {
             Thread.Sleep(50);
-            if (Pending == 0 && DateTime.UtcNow - LastWork > quiet) return;
+            if (Pending == 0 && HttpCalls.Running == 0 && DateTime.UtcNow - LastWork > quiet && DateTime.UtcNow - HttpCalls.LastEnd > quiet) return;
         }
     }
+}
+
+/// <summary>Counts the HTTP calls under way, from the events HttpClient reports.</summary>
+public sealed class HttpCalls : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+{
+    static int running;
+    public static int Running => running;
+    public static DateTime LastEnd { get; private set; } = DateTime.MinValue;
+
+    public static void Watch() => DiagnosticListener.AllListeners.Subscribe(new HttpCalls());
+
+    public void OnNext(DiagnosticListener listener)
+    {
+        if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this);
+    }
+
+    public void OnNext(KeyValuePair<string, object> e)
+    {
+        if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref running);
+        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+        {
+            Interlocked.Decrement(ref running);
+            LastEnd = DateTime.UtcNow;
+        }
+    }
+
+    public void OnCompleted() { }
+    public void OnError(Exception error) { }
 }
 
 class HostDispatcher(MainLoop loop) : IDispatcher, IDispatcherProvider
@@ -112,10 +144,32 @@ class HostServices(IServiceProvider app, Func<Page, AlertArguments, Task<bool>> 
     public object GetService(Type serviceType) => app.GetService(serviceType);
 
     public object GetKeyedService(Type serviceType, object serviceKey) =>
+        
         AlertKey.Equals(serviceKey) && serviceType == typeof(Func<Page, AlertArguments, Task<bool>>) ? alert : (app as IKeyedServiceProvider)?.GetKeyedService(serviceType, serviceKey);
 
     public object GetRequiredKeyedService(Type serviceType, object serviceKey) =>
         GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException($"No service {serviceType} for {serviceKey}");
+}
+
+/// <summary>
+/// A shown page's handler: the page is then on the platform, so that what it asked for before
+/// (alerts, Loaded) takes place.
+/// </summary>
+class HostPageHandler(IMauiContext context) : IViewHandler
+{
+    public bool HasContainer { get; set; }
+    public object ContainerView => null;
+    public object PlatformView => null;
+    public IView VirtualView { get; private set; }
+    IElement IElementHandler.VirtualView => VirtualView;
+    public IMauiContext MauiContext { get; private set; } = context;
+    public Size GetDesiredSize(double widthConstraint, double heightConstraint) => Size.Zero;
+    public void PlatformArrange(Rect frame) { }
+    public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
+    public void SetVirtualView(IElement view) => VirtualView = (IView)view;
+    public void UpdateValue(string property) { }
+    public void Invoke(string command, object args = null) { }
+    public void DisconnectHandler() => VirtualView = null;
 }
 
 /// <summary>The window's handler: it holds the MauiContext, as the platform's window does.</summary>
@@ -129,6 +183,19 @@ class HostWindowHandler(IMauiContext context) : IElementHandler
     public void UpdateValue(string property) { }
     public void Invoke(string command, object args = null) { }
     public void DisconnectHandler() => VirtualView = null;
+}
+
+/// <summary>The platform's named font sizes (Small, Medium, ...), in points.</summary>
+class HostFontSizes : IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+    {
+        NamedSize.Micro => 10,
+        NamedSize.Small => 12,
+        NamedSize.Large => 18,
+        NamedSize.Title => 22,
+        _ => 14
+    };
 }
 
 static class Essentials
