@@ -36,7 +36,7 @@ public sealed class AppHost : IDisposable
     public MauiApp MauiApp { get; private set; }
     public Window Window { get; private set; }
     public Shell Shell => Window?.Page as Shell;
-    public TimeSpan SettleTime { get; set; } = TimeSpan.FromMilliseconds(400);
+    public TimeSpan SettleTime { get; set; } = TimeSpan.FromMilliseconds(300);
 
     public void Start()
     {
@@ -59,7 +59,15 @@ public sealed class AppHost : IDisposable
             ((IWindow)Window).Activated();
             return 0;
         });
-        Loop.Settle(SettleTime, TimeSpan.FromSeconds(15));
+        Loop.Settle(SettleTime, TimeSpan.FromSeconds(15), WaitingForUser);
+    }
+
+    /// <summary>An alert or a popup is open: the handler that opened it waits for the user.</summary>
+    bool WaitingForUser()
+    {
+        lock (alerts)
+            if (alerts.Count > 0) return true;
+        return Loop.Invoke(() => Shell?.Navigation.ModalStack.LastOrDefault() is BasePopupPage);
     }
 
     /// <summary>
@@ -153,7 +161,7 @@ public sealed class AppHost : IDisposable
         {
             Output.WriteLine($"! {e.GetBaseException().Message}");
         }
-        Loop.Settle(SettleTime, TimeSpan.FromSeconds(20));
+        Loop.Settle(SettleTime, TimeSpan.FromSeconds(20), WaitingForUser);
         return Show();
     }
 
@@ -249,7 +257,7 @@ public sealed class AppHost : IDisposable
         Tap(new Screen.Shown(dropDown));
         _ = Task.Run(() =>
         {
-            Loop.Settle(TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(5));
+            Loop.Settle(TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(5), WaitingForUser);
             Loop.Invoke(() =>
             {
                 var popup = Shell.Navigation.ModalStack.LastOrDefault() as BasePopupPage ?? throw new ArgumentException("the dropdown has nothing to choose from");

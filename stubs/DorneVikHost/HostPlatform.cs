@@ -19,6 +19,14 @@ public sealed class MainLoop : SynchronizationContext
     public int Pending => queue.Count;
     public Action<Exception> OnError { get; set; }
 
+    int operations;
+
+    /// <summary>Async void methods (the UI's event handlers) under way.</summary>
+    public int Operations => operations;
+
+    public override void OperationStarted() => Interlocked.Increment(ref operations);
+    public override void OperationCompleted() => Interlocked.Decrement(ref operations);
+
     public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
 
     public override void Send(SendOrPostCallback d, object state)
@@ -60,16 +68,17 @@ public sealed class MainLoop : SynchronizationContext
     }
 
     /// <summary>
-    /// Waits until no call to the server is under way and the main thread has been idle for a
-    /// moment, as a screen settles.
+    /// Waits until no call to the server and no event handler is under way (but one that waits
+    /// for the user's answer) and the main thread has been idle for a moment, as a screen settles.
     /// </summary>
-    public void Settle(TimeSpan quiet, TimeSpan longest)
+    public void Settle(TimeSpan quiet, TimeSpan longest, Func<bool> waitingForUser = null)
     {
         var until = DateTime.UtcNow + longest;
         while (DateTime.UtcNow < until)
         {
             Thread.Sleep(50);
-            if (Pending == 0 && HttpCalls.Running == 0 && DateTime.UtcNow - LastWork > quiet && DateTime.UtcNow - HttpCalls.LastEnd > quiet) return;
+            var handlersDone = Operations <= 0 || (waitingForUser?.Invoke() ?? false);
+            if (Pending == 0 && HttpCalls.Running == 0 && handlersDone && DateTime.UtcNow - LastWork > quiet && DateTime.UtcNow - HttpCalls.LastEnd > quiet) return;
         }
     }
 }
