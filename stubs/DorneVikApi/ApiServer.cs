@@ -11,7 +11,6 @@ public static class ApiServer
         var builder = WebApplication.CreateBuilder(args);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         var app = builder.Build();
-        app.Use(async (c, next) => { Console.WriteLine($"DBG {DateTime.Now:HH:mm:ss.fff} {c.Request.Method} {c.Request.Path}{c.Request.QueryString}"); await next(); });
         store.OtpLifeSeconds = app.Configuration.GetValue("OtpSeconds", store.OtpLifeSeconds);
 
         // Reference data, read from the same files the app ships.

@@ -231,6 +231,9 @@ public sealed class AppHost : IDisposable
             case ItemsView list when shown.Item != null:
                 ((SelectableItemsView)list).SelectedItem = shown.Item;
                 return;
+            case ShellSection tab:
+                ((IShellItemController)tab.Parent).ProposeSection(tab);
+                return;
             case VisualElement { IsEnabled: false }:
                 throw new ArgumentException("that element is disabled");
             case Button button:

@@ -33,6 +33,12 @@ public class Screen
             text.AppendLine("-- page --");
         }
         Walk(page, "");
+        if (modal == null && shell.CurrentItem is TabBar tabBar && tabBar.Items.Count > 1)
+        {
+            text.AppendLine("-- tabs --");
+            foreach (var tab in tabBar.Items)
+                Add(new Shown(tab), "", $"tab \"{tab.Title}\"{(tab == tabBar.CurrentItem ? " (current)" : "")}");
+        }
         return text.ToString();
     }
 
@@ -147,8 +153,9 @@ public class Screen
                 Add(new Shown(list, list, item), itemIndent, $"item \"{item}\"");
                 continue;
             }
-            if (selectable && !hasTaps) Add(new Shown(list, list, item), itemIndent, "item:");
-            else text.AppendLine($"{itemIndent}- item:");
+            var current = list is CarouselView carousel && carousel.CurrentItem == item ? " (current)" : "";
+            if (selectable && !hasTaps) Add(new Shown(list, list, item), itemIndent, $"item{current}:");
+            else text.AppendLine($"{itemIndent}- item{current}:");
             Walk(view, itemIndent + "    ");
         }
         foreach (var gone in views.Keys.Except(items, ReferenceEqualityComparer.Instance).ToList()) views.Remove(gone);
