@@ -49,6 +49,7 @@ public sealed class AppHost : IDisposable
             MauiApp = MauiProgram.CreateMauiApp();
             var context = new MauiContext(new HostServices(MauiApp.Services, ShowAlert));
             var app = (Application)MauiApp.Services.GetRequiredService<IApplication>();
+            Application.Current = app;
             Window = (Window)((IApplication)app).CreateWindow(new ActivationState(context));
             Window.Handler = new HostWindowHandler(context);
             // The platform subscribes the window's alert manager once the window's page is shown.
