@@ -122,11 +122,23 @@ public class Screen
         }
         if (Tappable(element))
         {
-            Add(new Shown(element), indent, "tappable:");
+            Add(new Shown(element), indent, $"tappable: {FirstText(element)}".TrimEnd());
             indent += "    ";
         }
         foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
             Walk(child, indent);
+    }
+
+    /// <summary>The first text a tappable part shows, to name it by.</summary>
+    static string FirstText(Element element)
+    {
+        foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
+        {
+            if (child is VisualElement { IsVisible: false }) continue;
+            var text = child is Label label ? LabelText(label) : FirstText(child);
+            if (!string.IsNullOrWhiteSpace(text)) return text;
+        }
+        return null;
     }
 
     static string SourceName(ImageSource source) => source switch

@@ -37,7 +37,7 @@ public static class Server
     public static string NewPhone() => "555" + Interlocked.Increment(ref lastPhone);
 
     /// <summary>A member made directly in the store: the data a finished registration leaves.</summary>
-    public static ProfileResponseDto Member(int genderId, string phone = null, int casteId = 1, ProfileStatusEnum status = ProfileStatusEnum.IdUploaded)
+    public static ProfileResponseDto Member(int genderId, string phone = null, int casteId = 1, ProfileStatusEnum status = ProfileStatusEnum.IdUploaded, int religionId = 1)
     {
         var session = Store.Register(new ProfileInfoDto
         {
@@ -45,7 +45,7 @@ public static class Server
             DateOfBirth = new DateTime(1996, 5, 10), CountryId = 115, PhoneNumber = phone ?? NewPhone(), Email = "member@mail.example",
             HeightId = 3, MaritalStatusId = 1, AboutMe = "About me", EducationId = 2, OccupationId = 1, JobLocation = 52,
             AnnualIncomeId = 2, FamilyStatusId = 1, SmokeChoiceId = 1, DrinkChoiceId = 1, CookingChoiceId = 1, EatingChoiceId = 1,
-            MoneyChoiceId = 1, ReligionIdId = 1, CasteId = casteId, Doshams = [1], FutureGoals = "Goals", EducationDetails = "MSc",
+            MoneyChoiceId = 1, ReligionIdId = religionId, CasteId = casteId, Doshams = [1], FutureGoals = "Goals", EducationDetails = "MSc",
             LinkedInProfile = "linkedin.example/member", FacebookProfile = "facebook.example/member"
         });
         Store.Find(session.ProfileId).Status = status;
@@ -62,6 +62,16 @@ public static class Server
     }
 
     public static string CodeFor(string destination) => Store.LastCodeFor(destination);
+
+    public static string PhoneOf(ProfileResponseDto member) => Store.Find(member.ProfileId).Info.PhoneNumber;
+
+    /// <summary>A picture file of the given size.</summary>
+    public static string Picture(int bytes)
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory("dornevik-photo").FullName, "photo.jpg");
+        File.WriteAllBytes(path, Enumerable.Range(0, bytes).Select(i => (byte)(i * 7)).ToArray());
+        return path;
+    }
 }
 
 /// <summary>The app in the host stand-in, on a device of its own, against the server stand-in.</summary>
@@ -100,19 +110,25 @@ public sealed class App : IDisposable
 
     public void Main(Action action) => Host.Loop.Invoke(() => { action(); return 0; });
 
-    /// <summary>Runs a command on the element whose line on the screen holds the text.</summary>
-    public string Do(string verb, string element = null, string argument = null)
-    {
-        var command = element == null ? verb : $"{verb} {Number(element)}{(argument == null ? "" : " " + argument)}";
-        return Screen = Host.Execute(command);
-    }
+    /// <summary>Types a command as the user does.</summary>
+    public string Run(string command) => Screen = Host.Execute(command);
 
-    public int Number(string text)
+    /// <summary>Taps the element whose line on the screen holds the text (the nth such line).</summary>
+    public string Tap(string element, int nth = 0) => Run($"tap {Number(element, nth)}");
+
+    public string Type(string element, string text) => Run($"type {Number(element)} {text}");
+
+    public string Pick(string dropDown, string item) => Run($"pick {Number($"dropdown \"{dropDown}\"")} {item}");
+
+    public int Number(string text, int nth = 0)
     {
-        var line = Screen.Split('\n').FirstOrDefault(l => l.TrimStart().StartsWith('[') && l.Contains(text))
+        var line = Screen.Split('\n').Where(l => l.TrimStart().StartsWith('[') && l.Contains(text)).Skip(nth).FirstOrDefault()
                    ?? throw new InvalidOperationException($"no element \"{text}\" on the screen:\n{Screen}");
         return int.Parse(line.TrimStart()[1..line.TrimStart().IndexOf(']')]);
     }
+
+    /// <summary>The alerts shown so far, as the host printed them.</summary>
+    public string Alerts => string.Join("\n", Output.ToString().Split('\n').Where(l => l.StartsWith("ALERT")));
 
     /// <summary>Waits for the condition, as a user waits for the screen.</summary>
     public void WaitFor(Func<bool> condition, int seconds = 10)

@@ -32,10 +32,11 @@ public partial class SearchViewmodel : ObservableObject
     private int maxMatches = -1;
     /// <summary>
     /// Picking a caste starts a new caste search, so the member ID, paging counters and earlier
-    /// results are reset.
+    /// results are reset. The ID search clearing the caste keeps its own result.
     /// </summary>
     partial void OnSelectedCasteChanged(Caste value)
     {
+        if (value == null) return;
         MemberId = string.Empty;
         setNo = 0;
         maxMatches = -1;

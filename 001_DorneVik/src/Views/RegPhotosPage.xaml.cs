@@ -1,3 +1,4 @@
+using DorneVik.Models;
 using DorneVik.ViewModels;
 
 namespace DorneVik.Views;
@@ -32,8 +33,7 @@ public partial class RegPhotosPage : ContentPage
             if (bytes is null)
                 return;
 
-            // A slot past the photos left after a delete takes the next free place.
-            ViewModel.AddPhoto(bytes, Math.Min(int.Parse(((ImageButton)sender).ClassId), ViewModel.Photos.Count));
+            ViewModel.AddPhoto(bytes, ViewModel.Photos.IndexOf((PhotoDto)((ImageButton)sender).BindingContext));
         }
         catch (Exception)
         {
