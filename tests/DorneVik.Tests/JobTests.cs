@@ -11,13 +11,13 @@ namespace DorneVik.Tests;
 public class JobTests
 {
     [Fact]
-    public void StartRoutesTheStoredSessionAndSendsThePushToken()
+    public async Task StartRoutesTheStoredSessionAndSendsThePushToken()
     {
         var member = Server.Member(2);
         using var app = new App(member);
         app.WaitFor(() => app.Route == "//LoggedInPage");
         app.WaitFor(() => Server.Store.DeviceIds.ContainsKey(member.ProfileId));
-        Assert.Equal(CrossFirebaseCloudMessaging.Current.GetTokenAsync().Result, Server.Store.DeviceIds[member.ProfileId]);
+        Assert.Equal(await CrossFirebaseCloudMessaging.Current.GetTokenAsync(), Server.Store.DeviceIds[member.ProfileId]);
     }
 
     [Fact]
