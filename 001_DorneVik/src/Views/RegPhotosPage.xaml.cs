@@ -8,11 +8,6 @@ public partial class RegPhotosPage : ContentPage
     bool addingPic = false;
     public RegPhotosViewModel ViewModel { get; }
 
-    /// <summary>
-    /// The same limit as the verification document: 3 * 1024 * 1000 bytes.
-    /// </summary>
-    long maxSizeOfFile = 3 * 1024 * 1000;
-
     public RegPhotosPage(RegPhotosViewModel viewModel)
     {
         ViewModel = viewModel;
@@ -29,7 +24,8 @@ public partial class RegPhotosPage : ContentPage
         try
         {
             addingPic = true;
-            var bytes = await GetImage();
+            // Picked with the verification document's size rule.
+            var bytes = await RegVerificationDocPage.GetImage(this);
             if (bytes is null)
                 return;
 
@@ -43,27 +39,6 @@ public partial class RegPhotosPage : ContentPage
         {
             addingPic = false;
         }
-    }
-
-    async Task<byte[]> GetImage()
-    {
-        if (MediaPicker.Default.IsCaptureSupported)
-        {
-            FileResult photo = await MediaPicker.Default.PickPhotoAsync(new MediaPickerOptions { Title = "Please pick a photo" });
-            if (photo != null)
-            {
-                var bytes = File.ReadAllBytes(photo.FullPath);
-
-                if (bytes.LongLength > maxSizeOfFile)
-                {
-                    _ = DisplayAlert("File too big", "Upload a picture which is less than 3 MB.", "Ok");
-                    return null;
-                }
-
-                return bytes;
-            }
-        }
-        return null;
     }
 
     private async void Upload_Clicked(object sender, EventArgs e)

@@ -13,7 +13,7 @@ public partial class RegVerificationDocPage : ContentPage
     /// 3 * 1024 * 1000 = 3,072,000 bytes, a little under 3 MiB (3,145,728); a file of exactly this
     /// size still passes.
     /// </summary>
-    long maxSizeOfFile = 3 * 1024 * 1000;
+    static long maxSizeOfFile = 3 * 1024 * 1000;
 
     public RegVerificationDocPage(RegDocVerificationViewModel viewModel)
 	{
@@ -32,7 +32,7 @@ public partial class RegVerificationDocPage : ContentPage
         try
         {
             addingPic1 = true;
-            var bytes = await GetImage();
+            var bytes = await GetImage(this);
             if (bytes is null)
                 return;
 
@@ -50,7 +50,7 @@ public partial class RegVerificationDocPage : ContentPage
         }
     }
 
-    async Task<byte[]> GetImage()
+    internal static async Task<byte[]> GetImage(Page page)
     {
         // Picking depends on capture support, so without it this returns null and the tap does
         // nothing.
@@ -63,7 +63,7 @@ public partial class RegVerificationDocPage : ContentPage
 
                 if (bytes.LongLength > maxSizeOfFile)
                 {
-                    this.DisplayAlert("File too big", "Upload a picture which is less than 3 MB.", "Ok");
+                    page.DisplayAlert("File too big", "Upload a picture which is less than 3 MB.", "Ok");
                     return null;
                 }
 
