@@ -21,7 +21,7 @@ namespace DorneVik.Service
 
             o.RemoteCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
             {
-                return ValidateCertificate(certificate);
+                return sslPolicyErrors == SslPolicyErrors.None && ValidateCertificate(certificate);
             };
             return o;
         }

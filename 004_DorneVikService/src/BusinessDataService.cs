@@ -52,10 +52,10 @@ namespace DorneVik.Service
 
                 options.RemoteCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
                 {
-                    return ValidateCertificate(certificate);
+                    return sslPolicyErrors == SslPolicyErrors.None && ValidateCertificate(certificate);
                 };
 
-                var client = new RestClient(options);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("allcountries", Method.Get);
 
@@ -86,10 +86,10 @@ namespace DorneVik.Service
 
                 options.RemoteCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
                 {
-                    return ValidateCertificate(certificate);
+                    return sslPolicyErrors == SslPolicyErrors.None && ValidateCertificate(certificate);
                 };
 
-                var client = new RestClient(options);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("countries", Method.Get);
 
@@ -119,7 +119,7 @@ namespace DorneVik.Service
 
             restClientOptions.RemoteCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
             {
-                return ValidateCertificate(certificate);
+                return sslPolicyErrors == SslPolicyErrors.None && ValidateCertificate(certificate);
             };
 
 
@@ -216,7 +216,7 @@ namespace DorneVik.Service
             {
                 RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
 
-                var client = new RestClient(o);
+                using var client = new RestClient(o);
 
                 var request = new RestRequest("ProfileStatus", Method.Get);
 
@@ -506,7 +506,7 @@ namespace DorneVik.Service
             {
                 RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
 
-                var client = new RestClient(o);
+                using var client = new RestClient(o);
 
                 var request = new RestRequest("religionData", Method.Get);
 
@@ -542,7 +542,7 @@ namespace DorneVik.Service
             {
                 RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
 
-                var client = new RestClient(o);
+                using var client = new RestClient(o);
 
                 var request = new RestRequest("habbits", Method.Get);
 
@@ -578,7 +578,7 @@ namespace DorneVik.Service
             {
                 RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
 
-                var client = new RestClient(o);
+                using var client = new RestClient(o);
 
                 var request = new RestRequest("basicData", Method.Get);
 
@@ -614,7 +614,7 @@ namespace DorneVik.Service
             {
                 RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
 
-                var client = new RestClient(o);
+                using var client = new RestClient(o);
 
                 var request = new RestRequest("educationOcc", Method.Get);
 

@@ -16,7 +16,7 @@ namespace DorneVik.Service
             {
                 ServerCertificateCustomValidationCallback = (message, cert, chain, errors) =>
                 {
-                    if (cert != null && cert.Issuer.Equals("CN=localhost"))
+                    if (cert != null && cert.Issuer.Equals("CN=localhost") && message.RequestUri is { IsLoopback: true })
                         return true;
 
                     return errors == SslPolicyErrors.None;

@@ -19,11 +19,11 @@ namespace DorneVik.Service
             {
                 RemoteCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
                 {
-                    return ValidateCertificate(certificate);
+                    return sslPolicyErrors == SslPolicyErrors.None && ValidateCertificate(certificate);
                 }
             };
 
-            var restClient = new RestClient(restClientOptions);
+            using var restClient = new RestClient(restClientOptions);
 
             var serialisedDeviceId = JsonConvert.SerializeObject(deviceId);
             var restRequest = new RestRequest().AddJsonBody(serialisedDeviceId);

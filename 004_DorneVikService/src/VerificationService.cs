@@ -32,7 +32,7 @@ namespace DorneVik.Service
 
         public async  Task<LoginDto> Login(LoginRequestDto loginRequestDto)
         {
-            var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + LoginConst));
+            using var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + LoginConst));
             var serialisedLoginrequest = JsonConvert.SerializeObject(loginRequestDto);
             var restRequest = new RestRequest().AddJsonBody(loginRequestDto);
             try
@@ -51,13 +51,13 @@ namespace DorneVik.Service
             }
             catch(Exception e)
             {
-                throw new Exception();
+                throw;
             }           
         }
 
         public async Task<OTPResponseDTO> SendOTPToPhone(string phone)
         {
-            var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + SendOTPToPhoneConst));
+            using var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + SendOTPToPhoneConst));
             var restRequest = new RestRequest().AddParameter("phoneNumber", phone, ParameterType.QueryString);
             try
             {
@@ -73,7 +73,7 @@ namespace DorneVik.Service
 
         public async Task<OTPResponseDTO> SendOTPToEmail(string email)
         {
-            var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + SendOTPToEmailConst));
+            using var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + SendOTPToEmailConst));
             var restRequest = new RestRequest().AddParameter("email", email, ParameterType.QueryString);
             try
             {
@@ -92,17 +92,21 @@ namespace DorneVik.Service
 
         public async  Task<OTPVerifyStatus> VerifyOTPSentToPhone(VerifyOTPDTO verifyOTPDTO)
         {
-            var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + VerifyOTPSentToPhoneConst));
+            using var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + VerifyOTPSentToPhoneConst));
             var restRequest = new RestRequest().AddJsonBody(verifyOTPDTO);
             try
             {
                 var response =await restClient.ExecutePostAsync<OTPVerifyStatus>(restRequest); 
+                if (!response.IsSuccessful)
+                {
+                    throw new HttpRequestException(response.ErrorMessage, response.ErrorException, response.StatusCode);
+                }
                 var result = ((OTPVerifyStatus)response.Data);
                 return result;
             }
             catch (Exception e)
             {
-                return OTPVerifyStatus.INCORRECT_OTP;
+                throw;
             }
         }
     }
