@@ -1,3 +1,4 @@
+using System.Reflection;
 using DorneVik.Models;
 using DorneVik.Models.Helpers;
 using DorneVik.Service;
@@ -52,6 +53,19 @@ public class ServiceTests
         finally
         {
             Server.Store.OtpLifeSeconds = 300;
+        }
+
+        // A call the server answers with an error is reported as a failure, not as a status.
+        var url = typeof(VerificationService).Assembly.GetType("DorneVik.Service.Constants").GetField("VerificationAPIURL", BindingFlags.Static | BindingFlags.NonPublic);
+        var address = url.GetValue(null);
+        url.SetValue(null, address + "missing/");
+        try
+        {
+            await Assert.ThrowsAsync<HttpRequestException>(() => service.VerifyOTPSentToPhone(new VerifyOTPDTO { otp_id = sent.otp_id, otp_code = code }));
+        }
+        finally
+        {
+            url.SetValue(null, address);
         }
 
         var mail = await service.SendOTPToEmail("someone@mail.example");
