@@ -68,9 +68,9 @@ public partial class App : Application
                 if (profileStatus != ProfileStatusEnum.NotAuthorized)
                 {
                     string profileStatusValue = ((int)profileStatus).ToString();
-                    SecureStorage.Default.SetAsync("status", profileStatusValue);
+                    await SecureStorage.Default.SetAsync("status", profileStatusValue);
                     //refresh bootstrap values with status 
-                    BootstrapData.UpdateBootstrapValuesAsync();
+                    await BootstrapData.UpdateBootstrapValuesAsync();
                 }
             }
             catch { }
@@ -86,7 +86,7 @@ public partial class App : Application
                 bool containsDeviceToken = Preferences.ContainsKey("DeviceToken");
                 // The stored token is replaced only after SaveDeviceIdInDB returns, so the next
                 // start retries the upload while no token is stored.
-                if (!containsDeviceToken || !Equals(containsDeviceToken, token))
+                if (!containsDeviceToken || !Equals(Preferences.Get("DeviceToken", string.Empty), token))
                 {
                     if (!string.IsNullOrEmpty(BootstrapData.MemberId))
                     {

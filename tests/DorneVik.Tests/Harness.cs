@@ -82,8 +82,11 @@ public sealed class App : IDisposable
     public StringWriter Output { get; } = new();
     public string Screen { get; private set; }
 
-    /// <summary>Starts the app; a session, if given, is stored on the device as a login leaves it.</summary>
-    public App(ProfileResponseDto session = null, DateTime? tokenExpiry = null)
+    /// <summary>
+    /// Starts the app; a session, if given, is stored on the device as a login leaves it. The app's
+    /// package files come from the build's Raw folder unless another folder is given.
+    /// </summary>
+    public App(ProfileResponseDto session = null, DateTime? tokenExpiry = null, string package = null)
     {
         _ = Server.Store;
         if (session != null)
@@ -95,7 +98,7 @@ public sealed class App : IDisposable
                 ["ID"] = session.ProfileId, ["ReligionID"] = session.ReligionId.ToString(), ["GenderID"] = session.GenderId.ToString()
             }));
         }
-        Host = new AppHost(Path.Combine(AppContext.BaseDirectory, "Raw"), device, Output) { SettleTime = TimeSpan.FromMilliseconds(150) };
+        Host = new AppHost(package ?? Path.Combine(AppContext.BaseDirectory, "Raw"), device, Output) { SettleTime = TimeSpan.FromMilliseconds(150) };
         Host.Start();
         Screen = Host.Show();
     }
@@ -129,6 +132,9 @@ public sealed class App : IDisposable
 
     /// <summary>The alerts shown so far, as the host printed them.</summary>
     public string Alerts => string.Join("\n", Output.ToString().Split('\n').Where(l => l.StartsWith("ALERT")));
+
+    /// <summary>The errors that reached the main thread unhandled: on a phone, each ends the app.</summary>
+    public string Crashes => string.Join("\n", Output.ToString().Split('\n').Where(l => l.StartsWith("! ")));
 
     /// <summary>Waits for the condition, as a user waits for the screen.</summary>
     public void WaitFor(Func<bool> condition, int seconds = 10)

@@ -98,6 +98,9 @@ public class JobTests
         app.WaitFor(() => app.Route == "//SendOtpPage");
         Assert.Contains("have No brothers and 2 sisters", app.Main(() => registration.RegAboutMeViewModel.AboutMe));
 
+        // Verify tapped before a code is sent tells the member, and the app goes on.
+        app.Tap("button \"Verify\"");
+        Assert.Empty(app.Crashes);
         var phone = Server.NewPhone();
         app.Type("Enter your mobile number", phone);
         app.Tap("Send OTP");
@@ -126,10 +129,13 @@ public class JobTests
         app.Run($"photo {second}");
         app.Tap("image button (", 1);
         app.Tap("Delete", 0);
+        var last = Server.Picture(1000);
+        app.Run($"photo {last}");
+        app.Tap("image button (", 3);
         app.Tap("Upload Photos");
         app.WaitFor(() => app.Route == "//RegVerificationDocPage");
         var stored = Server.Store.Find(member.ProfileId);
-        Assert.Equal(File.ReadAllBytes(second), Assert.Single(stored.Photos).ImageBytes);
+        Assert.Equal([File.ReadAllBytes(second), File.ReadAllBytes(last)], stored.Photos.Select(p => p.ImageBytes));
         Assert.Equal(ProfileStatusEnum.PhotosUploaded, stored.Status);
     }
 
@@ -280,6 +286,8 @@ public class JobTests
     public void EditProfileLoadsTheOwnProfileWithItsChoicesAndSaves()
     {
         var member = Server.Member(1);
+        // An income id the app's lists lack is kept as it is when the rest is saved.
+        Server.Store.Find(member.ProfileId).Info.AnnualIncomeId = 99;
         using var app = new App(member);
         app.Tap("tab \"Profile\"");
         app.WaitFor(() => app.Page.BindingContext is EditProfileViewModel { ProfileDetailsModel: not null });
@@ -292,7 +300,7 @@ public class JobTests
         app.Pick("Height", "6ft 0in");
         app.Tap("button \"Save\"");
         var saved = Server.Store.Find(member.ProfileId).Info;
-        Assert.Equal(("Chess", 5), (saved.Hobbies, saved.HeightId));
+        Assert.Equal(("Chess", 5, 99), (saved.Hobbies, saved.HeightId, saved.AnnualIncomeId));
         Assert.Equal([1], saved.Doshams);
         Assert.Contains("Your profile was saved", app.Alerts);
     }

@@ -90,6 +90,11 @@ public class RuleTests
             var lapsed = Server.CodeFor(phone);
             app.Tap("Send OTP");
             app.WaitFor(() => Server.CodeFor(phone) != lapsed && login.PhoneOTPTimerIncrement > 290);
+            // Sending again while the countdown runs leaves one countdown, a step a second.
+            app.Tap("Send OTP");
+            var left = app.Main(() => login.PhoneOTPTimerIncrement);
+            Thread.Sleep(3000);
+            Assert.InRange(left - app.Main(() => login.PhoneOTPTimerIncrement), 2, 4);
             app.Type("Enter 6 digit OTP", Server.CodeFor(phone));
             app.Tap("Verify");
             app.WaitFor(() => app.Route == "//LoggedInPage");
@@ -124,6 +129,43 @@ public class RuleTests
             Assert.Contains("Profile Exists", app.Alerts);
         }
         Assert.Null(Server.CodeFor("+1" + existing));
+    }
+
+    [Fact]
+    public void AMissingPackagedDataFileDoesNotStopTheStart()
+    {
+        var package = Directory.CreateTempSubdirectory("dornevik-package").FullName;
+        foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Raw")).Where(f => Path.GetFileName(f) != "HabbitsHobbies.json"))
+            File.Copy(file, Path.Combine(package, Path.GetFileName(file)));
+        using var app = new App(package: package);
+        Assert.Equal("//MainPage", app.Route);
+        Assert.Empty(app.Crashes);
+    }
+
+    [Fact]
+    public void RefusedUploadsKeepTheRegistrationStep()
+    {
+        var member = Server.Member(1, status: ProfileStatusEnum.Registered);
+        member.Token = "no longer accepted";
+        using (var app = new App(member))
+        {
+            app.WaitFor(() => app.Route == "//RegPhotosPage");
+            app.Run($"photo {Server.Picture(2000)}");
+            app.Tap("image button (");
+            app.Tap("Upload Photos");
+            Assert.Contains("Error while uploading photos", app.Alerts);
+            Assert.Equal("1", app.Stored("status"));
+        }
+        member.ProfileStatus = ProfileStatusEnum.PhotosUploaded;
+        using (var app = new App(member))
+        {
+            app.WaitFor(() => app.Route == "//RegVerificationDocPage");
+            app.Run($"photo {Server.Picture(2000)}");
+            app.Tap("addidcard.png");
+            app.Tap("Complete Registration");
+            Assert.Contains("Error while uploading photos", app.Alerts);
+            Assert.Equal("2", app.Stored("status"));
+        }
     }
 
     [Fact]
@@ -192,11 +234,16 @@ public class RuleTests
         Server.Store.MarkOrderPaid(order);
         await payments.GetMembershipDetails();
         Assert.Equal((false, true, 3), (payments.IsBuyButtonEnabled, payments.IsActivePaidMember, payments.CurrentPaymentOption.Id));
+        // The plan is found also when the membership loads before the plans.
+        var early = new PaymentsViewModel(new MembershipService());
+        await early.GetMembershipDetails();
+        await early.Initialize();
+        Assert.Equal(3, early.CurrentPaymentOption?.Id);
 
         var plan = Server.Store.MembershipOf(member.ProfileId);
         plan.AvailableMatches = 0;
         await payments.GetMembershipDetails();
-        Assert.True(payments.IsBuyButtonEnabled);
+        Assert.Equal((true, false), (payments.IsBuyButtonEnabled, payments.IsActivePaidMember));
         (plan.AvailableMatches, plan.ExpiryDate) = (5, DateTime.UtcNow.AddDays(-1));
         await payments.GetMembershipDetails();
         Assert.True(payments.IsBuyButtonEnabled);

@@ -32,47 +32,75 @@ namespace DorneVik.Helpers
 
         public static async void GetStaticBasicData()
         {
-            using var openBasicFileStream = await FileSystem.OpenAppPackageFileAsync("BasicStaticData.json");
-            if (openBasicFileStream != null)
+            try
             {
-                using var reader = new StreamReader(openBasicFileStream);
-                var basicContents = reader.ReadToEnd();
-                // Replaces the whole object on each load; null if the file content is the JSON
-                // literal null.
-                RegBasicBusinessData = JsonConvert.DeserializeObject<RegBasicBusinessData>(basicContents);
+                using var openBasicFileStream = await FileSystem.OpenAppPackageFileAsync("BasicStaticData.json");
+                if (openBasicFileStream != null)
+                {
+                    using var reader = new StreamReader(openBasicFileStream);
+                    var basicContents = reader.ReadToEnd();
+                    // Replaces the whole object on each load; null if the file content is the JSON
+                    // literal null.
+                    RegBasicBusinessData = JsonConvert.DeserializeObject<RegBasicBusinessData>(basicContents);
+                }
+            }
+            catch (Exception)
+            {
+                // A missing or unreadable file leaves its list null.
             }
         }
 
         public static async void GetStaticReligionData()
         {
-            using var openReligionFileStream = await FileSystem.OpenAppPackageFileAsync("ReligionStaticData.json");
-            if (openReligionFileStream != null)
+            try
             {
-                using var reader = new StreamReader(openReligionFileStream);
-                var religionContents = reader.ReadToEnd();
-                RegReligionBusinessData = JsonConvert.DeserializeObject<RegReligionBusinessData>(religionContents);
+                using var openReligionFileStream = await FileSystem.OpenAppPackageFileAsync("ReligionStaticData.json");
+                if (openReligionFileStream != null)
+                {
+                    using var reader = new StreamReader(openReligionFileStream);
+                    var religionContents = reader.ReadToEnd();
+                    RegReligionBusinessData = JsonConvert.DeserializeObject<RegReligionBusinessData>(religionContents);
+                }
+            }
+            catch (Exception)
+            {
+                // A missing or unreadable file leaves its list null.
             }
         }
 
         public static async void GetEducationOccData()
         {
-            using var openEduOccFileStream = await FileSystem.OpenAppPackageFileAsync("EducationOccupation.json");
-            if (openEduOccFileStream != null)
+            try
             {
-                using var reader = new StreamReader(openEduOccFileStream);
-                var eduOccContents = reader.ReadToEnd();
-                RegEducationOccInfo = JsonConvert.DeserializeObject<RegEducationOccInfo>(eduOccContents);
+                using var openEduOccFileStream = await FileSystem.OpenAppPackageFileAsync("EducationOccupation.json");
+                if (openEduOccFileStream != null)
+                {
+                    using var reader = new StreamReader(openEduOccFileStream);
+                    var eduOccContents = reader.ReadToEnd();
+                    RegEducationOccInfo = JsonConvert.DeserializeObject<RegEducationOccInfo>(eduOccContents);
+                }
+            }
+            catch (Exception)
+            {
+                // A missing or unreadable file leaves its list null.
             }
         }
 
         public static async void GetHobbiesHabbitsData()
         {
-            using var openHobbiesHabbitsFileStream = await FileSystem.OpenAppPackageFileAsync("HabbitsHobbies.json");
-            if (openHobbiesHabbitsFileStream != null)
+            try
             {
-                using var reader = new StreamReader(openHobbiesHabbitsFileStream);
-                var hobbiesHabbitsContents = reader.ReadToEnd();
-                RegHabbitsBusinessData = JsonConvert.DeserializeObject<RegHabbitsBusinessData>(hobbiesHabbitsContents);
+                using var openHobbiesHabbitsFileStream = await FileSystem.OpenAppPackageFileAsync("HabbitsHobbies.json");
+                if (openHobbiesHabbitsFileStream != null)
+                {
+                    using var reader = new StreamReader(openHobbiesHabbitsFileStream);
+                    var hobbiesHabbitsContents = reader.ReadToEnd();
+                    RegHabbitsBusinessData = JsonConvert.DeserializeObject<RegHabbitsBusinessData>(hobbiesHabbitsContents);
+                }
+            }
+            catch (Exception)
+            {
+                // A missing or unreadable file leaves its list null.
             }
         }
     }

@@ -17,8 +17,10 @@ namespace DorneVik.ViewModels
         [ObservableProperty]
         private IBusinessDataService businessDataService;
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(BrideOrGroom))]
         private bool genderMale = false;
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(BrideOrGroom))]
         private bool genderFemale = false;
         [ObservableProperty]
         private ProfileFor profileFor;

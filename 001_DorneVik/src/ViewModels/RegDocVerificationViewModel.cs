@@ -37,11 +37,11 @@ namespace DorneVik.ViewModels
 
                 var response = await this.CustomerService.UploadVerificationId(this.verificationDoc);
 
-                // The status is stored whether the service returned true or false; only an
-                // exception skips it.
+                // The status is stored only when the service took the document.
+                if (!response)
+                    return false;
                 await Microsoft.Maui.Storage.SecureStorage.Default.SetAsync("status", 3.ToString());
-                // Not awaited, so UploadID can return before the bootstrap values are refreshed.
-                DorneVik.Models.Helpers.BootstrapData.UpdateBootstrapValuesAsync();
+                await DorneVik.Models.Helpers.BootstrapData.UpdateBootstrapValuesAsync();
 
                 return response;
             }

@@ -92,9 +92,14 @@ public partial class RegEducationOccViewModel : ObservableObject
             }
 
             LoadingDataFromServer = true;
-            // If this call throws, the loading flag is never reset.
-            RegBusinessData.RegEducationOccInfo = await BusinessDataService.GetEducationOccData();
-            LoadingDataFromServer = false;
+            try
+            {
+                RegBusinessData.RegEducationOccInfo = await BusinessDataService.GetEducationOccData();
+            }
+            finally
+            {
+                LoadingDataFromServer = false;
+            }
         }        
     }
 

@@ -72,9 +72,14 @@ public partial class RegFamilyDetailsViewModel : ObservableObject
             }
 
             LoadingDataFromServer = true;
-            // The loading flag stays on if this call throws, since there is no try/finally here.
-            RegBusinessData.BasicBusinessData = await BusinessDataService.GetBasicRegistrationData();
-            LoadingDataFromServer = false;
+            try
+            {
+                RegBusinessData.BasicBusinessData = await BusinessDataService.GetBasicRegistrationData();
+            }
+            finally
+            {
+                LoadingDataFromServer = false;
+            }
         }        
     }
 }

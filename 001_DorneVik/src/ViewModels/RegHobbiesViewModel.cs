@@ -41,11 +41,16 @@ namespace DorneVik.ViewModels
                     RegBusinessData.RegHabbitsBusinessData = Helpers.StaticDataCache.RegHabbitsBusinessData;
                 else
                 {
-                    // The flag stays true if the fetch throws, because it is not reset in a
-                    // finally block.
+                    // The flag is reset in a finally block, even when the fetch throws.
                     LoadingDataFromServer = true;
-                    RegBusinessData.RegHabbitsBusinessData = await BusinessDataService.GetHabbitsBusinessData();
-                    LoadingDataFromServer = false;
+                    try
+                    {
+                        RegBusinessData.RegHabbitsBusinessData = await BusinessDataService.GetHabbitsBusinessData();
+                    }
+                    finally
+                    {
+                        LoadingDataFromServer = false;
+                    }
                 }
             }
         }

@@ -1,3 +1,4 @@
+using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.ApplicationModel;
@@ -129,8 +130,8 @@ namespace DorneVik.ViewModels
         }
 
         /// <summary>
-        /// This is async void because it is bound to a RelayCommand. An exception rethrown here is
-        /// not observed by any awaiting caller.
+        /// This is async void because it is bound to a RelayCommand. No caller awaits it, so a failure
+        /// is shown to the member here.
         /// </summary>
         public async void ResendOTPToPhone()
         {
@@ -144,7 +145,7 @@ namespace DorneVik.ViewModels
             }
             catch (Exception ex)
             {
-                throw;
+                await Toast.Make("There was an error while sending OTP. Please try again.").Show();
             }
             finally
             {
@@ -157,9 +158,10 @@ namespace DorneVik.ViewModels
             AllowResendOfOTP = false;
             EnteredPhonedOTP = string.Empty;
             
-            // The previous timer is stopped before it is replaced so two timers never tick the
-            // same countdown. The old instance is still subscribed to Elapsed.
+            // The previous timer is stopped and disposed of before it is replaced so two timers never
+            // tick the same countdown.
             phoneOTPTimer?.Stop();
+            phoneOTPTimer?.Dispose();
             // One tick per second, so the countdown runs in seconds from the expiry value the
             // server returned.
             phoneOTPTimer = new System.Timers.Timer(1000);
@@ -257,7 +259,7 @@ namespace DorneVik.ViewModels
             }
             catch (Exception ex)
             {
-                throw;
+                await Toast.Make("There was an error while verifying OTP. Please try again.").Show();
             }
             finally
             {
@@ -280,14 +282,14 @@ namespace DorneVik.ViewModels
                 OTPVerifyStatus verifyStatus = await VerificationService.VerifyOTPSentToEmail(new VerifyOTPDTO { otp_id = emailOTPResponse.otp_id, otp_code = EnteredEmailOTP });
                 if (verifyStatus == OTPVerifyStatus.APPROVED)
                 {
-                    emailVerificationStatus = OTPVerifyStatus.APPROVED;
+                    EmailVerificationStatus = OTPVerifyStatus.APPROVED;
                 }
                 else if (verifyStatus == OTPVerifyStatus.TIMED_OUT)
-                    emailVerificationStatus = OTPVerifyStatus.TIMED_OUT;
+                    EmailVerificationStatus = OTPVerifyStatus.TIMED_OUT;
             }
             catch (Exception ex)
             {
-                throw;
+                await Toast.Make("There was an error while verifying OTP. Please try again.").Show();
             }
             finally
             {

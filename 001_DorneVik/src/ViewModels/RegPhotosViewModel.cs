@@ -38,11 +38,12 @@ namespace DorneVik.ViewModels
                 LoadingData = true;
                 // Everything is sent, including empty slots that hold no image bytes.
                 var res = await CustomerService.UploadPictures(Photos.ToList());
+                // A refused upload leaves the member on this step.
+                if (!res)
+                    return false;
                 ///update secure storage
                 await Microsoft.Maui.Storage.SecureStorage.Default.SetAsync("status", 2.ToString());
-                // Not awaited, so the method returns before the startup data refresh finishes, and
-                // any failure from it is not caught here.
-                BootstrapData.UpdateBootstrapValuesAsync();
+                await BootstrapData.UpdateBootstrapValuesAsync();
 
                 return res;
             }
@@ -59,12 +60,12 @@ namespace DorneVik.ViewModels
         }
 
         /// <summary>
-        /// Removing shrinks the list, so later slots shift down one index.
+        /// Deleting empties the slot, so the four slots keep their places.
         /// </summary>
         void DeletePhotoAction(PhotoDto obj)
         {
             if(obj != null)
-                Photos.Remove(obj);
+                Photos[Photos.IndexOf(obj)] = new PhotoDto();
         }
 
         internal void AddPhoto(byte[] b, int index)

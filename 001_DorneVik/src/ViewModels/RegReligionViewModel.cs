@@ -73,8 +73,14 @@ public partial class RegReligionViewModel : ObservableObject
             else
             {
                 LoadingDataFromServer = true;
-                RegBusinessData.ReligionBusinessData = await BusinessDataService.GetReligionBusinessData();
-                LoadingDataFromServer = false;
+                try
+                {
+                    RegBusinessData.ReligionBusinessData = await BusinessDataService.GetReligionBusinessData();
+                }
+                finally
+                {
+                    LoadingDataFromServer = false;
+                }
             }
         }
     }

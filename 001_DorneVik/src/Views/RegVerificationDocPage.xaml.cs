@@ -52,23 +52,19 @@ public partial class RegVerificationDocPage : ContentPage
 
     internal static async Task<byte[]> GetImage(Page page)
     {
-        // Picking depends on capture support, so without it this returns null and the tap does
-        // nothing.
-        if (MediaPicker.Default.IsCaptureSupported)
+        // Picking from the gallery needs no capture support.
+        FileResult photo = await MediaPicker.Default.PickPhotoAsync(new MediaPickerOptions { Title = "Please pick a photo" });
+        if (photo != null)
         {
-            FileResult photo = await MediaPicker.Default.PickPhotoAsync(new MediaPickerOptions { Title = "Please pick a photo" });
-            if (photo != null)
+            var bytes = File.ReadAllBytes(photo.FullPath);
+
+            if (bytes.LongLength > maxSizeOfFile)
             {
-                var bytes = File.ReadAllBytes(photo.FullPath);
-
-                if (bytes.LongLength > maxSizeOfFile)
-                {
-                    page.DisplayAlert("File too big", "Upload a picture which is less than 3 MB.", "Ok");
-                    return null;
-                }
-
-                return bytes;
+                page.DisplayAlert("File too big", "Upload a picture which is less than 3 MB.", "Ok");
+                return null;
             }
+
+            return bytes;
         }
         return null;
     }
