@@ -68,8 +68,8 @@ namespace DorneVik.ViewModels
         public bool allowPhoneVerification = true;      
 
         /// <summary>
-        /// Verification attempts allowed for this instance. It is decremented in
-        /// VerifyOTPSentToPhone.
+        /// Verification attempts allowed for this login. It is decremented in
+        /// VerifyOTPSentToPhone and set back on logoff.
         /// </summary>
         [ObservableProperty]
         private int noOfOtpVerification = 3;
@@ -97,6 +97,8 @@ namespace DorneVik.ViewModels
                 PhoneTimerMessage = string.Empty;
                 PhoneVerificationStatus = OTPVerifyStatus.NotStarted;
                 AllowPhoneVerification = true;
+                // The next member to log in gets the full number of tries.
+                NoOfOtpVerification = 3;
                 if (Countries != null && Countries.Any())
                 {
                     PhoneCode = Countries.FirstOrDefault(c => c.CountryId == (int)CountryType.USA); //Select Country by default
@@ -149,7 +151,9 @@ namespace DorneVik.ViewModels
         {
             AllowResendOfOTP = false;
             EnteredPhonedOTP = string.Empty;
-            // Each send builds a new one-second timer. Every tick moves the countdown one step.
+            // Each send builds a new one-second timer and disposes of the previous one, so only one
+            // timer moves the countdown, one step a tick.
+            phoneOTPTimer?.Dispose();
             phoneOTPTimer = new System.Timers.Timer(1000);
             phoneOTPTimer.Elapsed += new ElapsedEventHandler(PhoneOtplTimer_Elapsed);
             phoneOTPTimer.Start();
@@ -293,7 +297,8 @@ namespace DorneVik.ViewModels
 
             try
             {
-                // The flag is set before loading, so a failed load is not retried by a later call.
+                // The flag is set before loading, so a second call does not load again while the
+                // first runs; a failed load clears it, so a later call retries.
                 initialized = true;
 
                 if (StaticDataCache.RegBasicBusinessData != null)
@@ -317,6 +322,7 @@ namespace DorneVik.ViewModels
             }
             catch (Exception)
             {
+                initialized = false;
                 return;
             }
 
@@ -338,23 +344,21 @@ namespace DorneVik.ViewModels
 
             List<Country> records = await BusinessDataService.GetCountries();
             List<Country> newrecords = records;
-            if (!MainThread.IsMainThread)
+            // On the main thread the countries are set at once; elsewhere they are handed to it.
+            await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                MainThread.InvokeOnMainThreadAsync(() =>
+                try
                 {
-                    try
+                    Countries = new ObservableCollection<Country>(newrecords);
+                    if (Countries.Any())
                     {
-                        Countries = new ObservableCollection<Country>(newrecords);
-                        if (Countries.Any())
-                        {
-                            PhoneCode = Countries.FirstOrDefault(c => c.CountryId == (int)CountryType.USA); //Select Country by default
-                        }
+                        PhoneCode = Countries.FirstOrDefault(c => c.CountryId == (int)CountryType.USA); //Select Country by default
                     }
-                    catch (Exception)
-                    {
-                    }
-                });
-            }
+                }
+                catch (Exception)
+                {
+                }
+            });
         }
 
         private async Task LoadAllCountries()
@@ -415,9 +419,8 @@ namespace DorneVik.ViewModels
 
             catch (Exception)
             {
-                // Callers get a plain Exception both for missing input and for a service failure,
-                // so they cannot tell the two apart.
-                throw new Exception();
+                // Callers get the original exception, for missing input or a service failure.
+                throw;
             }
             finally
             {
@@ -432,7 +435,7 @@ namespace DorneVik.ViewModels
         {
             // A country with id -1 is a placeholder. Choosing it loads the full country list
             // instead of selecting a code.
-            if (value.CountryId == -1)
+            if (value?.CountryId == -1)
             {
                 await LoadAllCountries();
             }
