@@ -13,7 +13,7 @@ public partial class CustomDropDownButton : Border
     BindableProperty.Create(
         nameof(ItemSource),
         typeof(System.Collections.IEnumerable),
-        typeof(CustomPickerControl),
+        typeof(CustomDropDownButton),
         defaultBindingMode: BindingMode.OneWay,
         propertyChanged: ItemsourceChangedHandler);
 
@@ -40,7 +40,7 @@ public partial class CustomDropDownButton : Border
    BindableProperty.Create(
        nameof(SelectedItem),
        typeof(object),
-       typeof(CustomPickerControl),
+       typeof(CustomDropDownButton),
        defaultBindingMode: BindingMode.TwoWay,
        propertyChanged: SelecteditemChanged);
     private static void SelecteditemChanged(BindableObject bindable, object oldValue, object newValue)

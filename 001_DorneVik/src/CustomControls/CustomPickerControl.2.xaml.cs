@@ -84,9 +84,10 @@ namespace DorneVik.CustomControls
 					// The property is looked up by name on each item's own type, so mixed item
 					// types are matched one by one.
 					PropertyInfo? prop = item.GetType().GetProperty(filtertingMember);
-					var value = prop.GetValue(item);
-					// Matching is a case-insensitive substring test on the property's string form.
-					if (value.ToString().Contains(e.NewTextValue, StringComparison.OrdinalIgnoreCase))
+					var value = prop?.GetValue(item);
+					// Matching is a case-insensitive substring test on the property's string form;
+					// an item without the property or with a null value does not match.
+					if (value?.ToString()?.Contains(e.NewTextValue, StringComparison.OrdinalIgnoreCase) == true)
 					{
 						this.filteredSource.Add(item);
 					}

@@ -65,9 +65,7 @@ public partial class CustomPickerControl : BasePopupPage
     {
         InitializeComponent();
         Width = Application.Current.MainPage.Width - 20;
-        // PickerHeight is still at its default here because it is assigned further down, so Height
-        // comes from that default, not from pickerHeight.
-        Height = PickerHeight;
+        Height = pickerHeight;
         // With a null source no handlers or bindings are attached, leaving an empty popup.
         if (itemSource != null)
         {
@@ -85,7 +83,7 @@ public partial class CustomPickerControl : BasePopupPage
             this.EnableSearch = _enableSearch;
             // Shows missingItem only while the list's ItemsSource count is zero, so the source
             // must expose Count for the converter to run.
-            missingItem.SetBinding(IsVisibleProperty, new Binding() { Source = pickerCollection,  Path = nameof(ItemSource) + ".Count", Converter = new CollectionCountTrigger() });
+            missingItem.SetBinding(IsVisibleProperty, new Binding() { Source = pickerCollection,  Path = nameof(CollectionView.ItemsSource) + ".Count", Converter = new CollectionCountTrigger() });
             AppHelpers.ReloadDataAfterDelay(pickerCollection);
 
         }
@@ -156,12 +154,12 @@ public partial class CustomPickerControl : BasePopupPage
         // Escaped so typed characters match literally; both sides are lowercased, so "AB" matches
         // "xaby".
         var searchPattern = Regex.Escape(txtName.Text.ToLower());
-        // SearchMember wins when set; otherwise DisplayMember is searched, and an item lacking
-        // that property or holding a null value throws here.
+        // SearchMember wins when set; otherwise DisplayMember is searched. An item lacking that
+        // property or holding a null value is searched as empty text.
         if (!string.IsNullOrEmpty(this.SearchMember))
-            pickerCollection.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.SearchMember).GetValue(x).ToString().ToLower(), searchPattern)).ToList();
+            pickerCollection.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.SearchMember)?.GetValue(x)?.ToString().ToLower() ?? string.Empty, searchPattern)).ToList();
         else
-            pickerCollection.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.DisplayMember).GetValue(x).ToString().ToLower(), searchPattern)).ToList();
+            pickerCollection.ItemsSource = itemPrivateSource.Cast<object>().ToList().Where(x => Regex.IsMatch(x.GetType().GetProperty(this.DisplayMember)?.GetValue(x)?.ToString().ToLower() ?? string.Empty, searchPattern)).ToList();
     }
 }
 public class CollectionCountTrigger : IValueConverter

@@ -1,3 +1,4 @@
+using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Mvvm.ComponentModel;
 using System.Collections.ObjectModel;
 using JsonSerializer = System.Text.Json.JsonSerializer;
@@ -37,6 +38,12 @@ namespace DorneVik.ViewModels
         IBusinessDataService businessDataService;
 
         private ICustomerService CustomerService { get; set; }
+
+        /// <summary>
+        /// The profile as loaded: a choice whose id is missing from the cached lists is saved with
+        /// its loaded id.
+        /// </summary>
+        private ProfileDetailsDto loadedDetails;
         /// <summary>
         /// Both services come from the caller. BusinessDataService is also observable, so views can
         /// bind to it.
@@ -65,6 +72,7 @@ namespace DorneVik.ViewModels
                 var result = await CustomerService.GetEditProfileDetails(this.MemberId);
                 if (result != null)
                 {
+                    loadedDetails = result;
                     var details = new ProfileDetailsEditModel();
                     details.MemberId = result.MemberId;
                     details.PaidMembershipId = result.PaidMembershipId;
@@ -138,6 +146,7 @@ namespace DorneVik.ViewModels
             }
             catch (Exception)
             {
+                await Toast.Make("Error while loading your profile. Try again.").Show();
             }
             finally
             {
@@ -170,7 +179,7 @@ namespace DorneVik.ViewModels
                 profileDatailsDto.FirstName = this.ProfileDetailsModel.Firstname;
                 profileDatailsDto.LastName = this.ProfileDetailsModel.LastName;
                 profileDatailsDto.Email = this.ProfileDetailsModel.Email;
-                profileDatailsDto.HeightId = this.ProfileDetailsModel.Height.HeightId;
+                profileDatailsDto.HeightId = this.ProfileDetailsModel.Height?.HeightId ?? loadedDetails.HeightId;
                 profileDatailsDto.Gothram = this.ProfileDetailsModel.Gothram;
                 profileDatailsDto.FutureGoals = this.ProfileDetailsModel.FutureGoals;
                 profileDatailsDto.FamilyFrom = this.ProfileDetailsModel.FamilyFrom;
@@ -196,34 +205,34 @@ namespace DorneVik.ViewModels
                 profileDatailsDto.NoOfBrothers = this.ProfileDetailsModel.NoOfBrothers;
                 profileDatailsDto.NoOfSistersMarried = this.ProfileDetailsModel.NoOfSistersMarried;
                 profileDatailsDto.NoOfSisters = this.ProfileDetailsModel.NoOfSisters;
-                profileDatailsDto.MaritalStatusId = this.ProfileDetailsModel.MaritalStatus.MaritalStatusId;
-                profileDatailsDto.EducationId = this.ProfileDetailsModel.Education.EducationId;
-                profileDatailsDto.OccupationId = this.ProfileDetailsModel.Occupation.OccupationId;
-                profileDatailsDto.JobLocationId = this.ProfileDetailsModel.JobLocation.CountryId;
+                profileDatailsDto.MaritalStatusId = this.ProfileDetailsModel.MaritalStatus?.MaritalStatusId ?? loadedDetails.MaritalStatusId;
+                profileDatailsDto.EducationId = this.ProfileDetailsModel.Education?.EducationId ?? loadedDetails.EducationId;
+                profileDatailsDto.OccupationId = this.ProfileDetailsModel.Occupation?.OccupationId ?? loadedDetails.OccupationId;
+                profileDatailsDto.JobLocationId = this.ProfileDetailsModel.JobLocation?.CountryId ?? loadedDetails.JobLocationId;
                 profileDatailsDto.OccupationDetails = this.ProfileDetailsModel.OccupationDetails;
-                profileDatailsDto.AnnualIncomeId = this.ProfileDetailsModel.AnnualIncome.AnnualIncomeId;
-                profileDatailsDto.FamilyStatusId = this.ProfileDetailsModel.FamilyStatus.FamilyStatusId;
-                profileDatailsDto.ReligionId = this.ProfileDetailsModel.Religion.ReligionId;
-                profileDatailsDto.CasteId = this.ProfileDetailsModel.Caste.CasteId;
-                // Subcaste is the only choice checked for null. When it is absent, SubcasteId
+                profileDatailsDto.AnnualIncomeId = this.ProfileDetailsModel.AnnualIncome?.AnnualIncomeId ?? loadedDetails.AnnualIncomeId;
+                profileDatailsDto.FamilyStatusId = this.ProfileDetailsModel.FamilyStatus?.FamilyStatusId ?? loadedDetails.FamilyStatusId;
+                profileDatailsDto.ReligionId = this.ProfileDetailsModel.Religion?.ReligionId ?? loadedDetails.ReligionId;
+                profileDatailsDto.CasteId = this.ProfileDetailsModel.Caste?.CasteId ?? loadedDetails.CasteId;
+                // A choice missing from the cached lists keeps its loaded id; an absent subcaste
                 // keeps the DTO's default.
                 if (ProfileDetailsModel.Subcaste != null)
                 {
                     profileDatailsDto.SubcasteId = this.ProfileDetailsModel.Subcaste.SubCasteId;
                 }
                 profileDatailsDto.OpenToMarryAnyCaste = this.ProfileDetailsModel.OpenToMarryAnyCaste;
-                profileDatailsDto.SmokeChoiceId = this.ProfileDetailsModel.SmokeChoice.HealthChoicesId;
-                profileDatailsDto.DrinkChoiceId = this.ProfileDetailsModel.DrinkChoice.HealthChoicesId;
-                profileDatailsDto.CookingChoiceId = this.ProfileDetailsModel.CookingChoice.CookingChoicesId;
-                profileDatailsDto.EatingChoiceId = this.ProfileDetailsModel.EatingChoice.EatingChoicesId;
-                profileDatailsDto.MoneyChoiceId = this.ProfileDetailsModel.MoneyChoice.MoneyChoicesId;
+                profileDatailsDto.SmokeChoiceId = this.ProfileDetailsModel.SmokeChoice?.HealthChoicesId ?? loadedDetails.SmokeChoiceId;
+                profileDatailsDto.DrinkChoiceId = this.ProfileDetailsModel.DrinkChoice?.HealthChoicesId ?? loadedDetails.DrinkChoiceId;
+                profileDatailsDto.CookingChoiceId = this.ProfileDetailsModel.CookingChoice?.CookingChoicesId ?? loadedDetails.CookingChoiceId;
+                profileDatailsDto.EatingChoiceId = this.ProfileDetailsModel.EatingChoice?.EatingChoicesId ?? loadedDetails.EatingChoiceId;
+                profileDatailsDto.MoneyChoiceId = this.ProfileDetailsModel.MoneyChoice?.MoneyChoicesId ?? loadedDetails.MoneyChoiceId;
                 profileDatailsDto.FamilyCurrentLocation = this.ProfileDetailsModel.FamilyCurrentLocation;
                 profileDatailsDto.EducationDetails = this.ProfileDetailsModel.EducationDetails;
                 profileDatailsDto.FatherOccupation = this.ProfileDetailsModel.FatherOccupation;
                 profileDatailsDto.MotherOccupation = this.ProfileDetailsModel.MotherOccupation;
                 profileDatailsDto.Hobbies = this.ProfileDetailsModel.Hobbies;
                 profileDatailsDto.LinkedInURL = this.ProfileDetailsModel.LinkedInURL;
-                profileDatailsDto.ProfileCreatedForId = this.ProfileDetailsModel.ProfileCreatedFor.ProfileForId;
+                profileDatailsDto.ProfileCreatedForId = this.ProfileDetailsModel.ProfileCreatedFor?.ProfileForId ?? loadedDetails.ProfileCreatedForId;
 
                 // VerificationId is always sent as a photo with an empty string for its image
                 // data.

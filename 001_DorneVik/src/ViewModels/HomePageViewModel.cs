@@ -94,16 +94,16 @@ namespace DorneVik.ViewModels
                     loadingRecMatches = true;
                     LoadingDataFromServer = true;
 
-                    // setNo is bumped before the request, so the first call fetches page 1; with
-                    // setSize 5, page 3 covers the 11th to 15th match. The page number is not
-                    // rolled back when the call fails or returns null, so that page is skipped
-                    // next time.
-                    MatchesDto nextSetMatches = await CustomerService.GetRecommendedMatches(MemberId, ++setNo, setSize);
+                    // The next page is setNo + 1, so the first call fetches page 1; with setSize 5,
+                    // page 3 covers the 11th to 15th match. setNo moves on only once the page
+                    // arrives, so a failed call asks for the same page next time.
+                    MatchesDto nextSetMatches = await CustomerService.GetRecommendedMatches(MemberId, setNo + 1, setSize);
 
                     if (nextSetMatches == null)
                     {
                         return;
                     }
+                    setNo++;
                     maxMatches = nextSetMatches.MaxMatches;
 
 
@@ -123,6 +123,7 @@ namespace DorneVik.ViewModels
                                 // throws on a non-numeric gender; the inner catch then stops
                                 // adding the rest of this page.
                                 match.ShowProfilePic = match.ProfileViewedBefore || !string.IsNullOrEmpty(BootstrapData.GenderId) && int.Parse(BootstrapData.GenderId) == (int)Generators.enGender.Female;
+                                match.IsShortListed = match.IsShortListed || ShortListedProfiles.Any(s => s.MemberId.ToLower() == match.MemberId.ToLower());
 
                                 RecommendedProfiles.Add(match);
                                 ProfilesCount = nextSetMatches.MaxMatches;
@@ -166,7 +167,7 @@ namespace DorneVik.ViewModels
                     if (genderId > 0)
                     { 
                         await SecureStorage.Default.SetAsync(Generators.DataStoreKeys.GenderID.ToString(), genderId.ToString());
-                        BootstrapData.UpdateBootstrapValuesAsync();
+                        await BootstrapData.UpdateBootstrapValuesAsync();
                     }
                 }
                 // The four loads start together and run in parallel. Any exception that escapes
@@ -224,7 +225,7 @@ namespace DorneVik.ViewModels
                         ShortListedProfiles.Add(profile);
                     }
                     // Recommended profiles already loaded get marked as shortlisted. Profiles from
-                    // pages loaded after this point are not marked here.
+                    // pages loaded after this point are marked as they are added.
                     if (RecommendedProfiles != null && RecommendedProfiles.Any())
                     {
                         foreach (var sp in ShortListedProfiles)
@@ -379,6 +380,7 @@ namespace DorneVik.ViewModels
                     {
                         ShortListedProfiles.Remove(matchToRemove);
                     }
+                    ShortListedMatchesCount = ShortListedProfiles.Count;
                     return;
                 }
 
@@ -402,6 +404,7 @@ namespace DorneVik.ViewModels
                         SubCaste = model.SubCaste
                     };
                     ShortListedProfiles.Add(shortListedProfile);
+                    ShortListedMatchesCount = ShortListedProfiles.Count;
                 }
             }
 

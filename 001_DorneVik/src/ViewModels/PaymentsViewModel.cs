@@ -92,6 +92,7 @@ namespace DorneVik.ViewModels
                 if (result != null && result.Count > 0)
                 {
                     PaymentOptions = new ObservableCollection<PaidMemberOptionsDto>(result);
+                    EnableOrDisableBuyButton();
                 }
             }
             catch (Exception)
@@ -119,19 +120,19 @@ namespace DorneVik.ViewModels
 
                 IsBuyButtonEnabled = locExpiry <= DateTime.Now
                                     || MembershipDetailsDto.AvailableMatches <= 0;
-
+                IsActivePaidMember = !IsBuyButtonEnabled;
 
                 if (IsBuyButtonEnabled == false)
                 {
-                    IsActivePaidMember = true;
-                    // Reads the options loaded by Initialize, so Initialize must run first; if
-                    // PaymentOptions is still null this throws.
-                    CurrentPaymentOption = paymentOptions.FirstOrDefault(p => p.Id == MembershipDetailsDto.PaidMemberOptionsId);
+                    // Reads the options loaded by Initialize; while they are not loaded yet,
+                    // Initialize sets the current plan once they are.
+                    CurrentPaymentOption = paymentOptions?.FirstOrDefault(p => p.Id == MembershipDetailsDto.PaidMemberOptionsId);
                 }
             }
             else
             {
                 IsBuyButtonEnabled = true;
+                IsActivePaidMember = false;
             }
         }
 

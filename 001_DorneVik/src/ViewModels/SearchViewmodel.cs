@@ -136,7 +136,7 @@ public partial class SearchViewmodel : ObservableObject
 
     /// <summary>
     /// The setNo parameter hides the field; the request is for page setNo + 1, so the first page is
-    /// asked for with 0.
+    /// asked for with 0. The field takes the parameter once that page has arrived.
     /// </summary>
     private async Task GetMatchesBasedOnCaste(int setNo, int setSize)
     {
@@ -152,11 +152,12 @@ public partial class SearchViewmodel : ObservableObject
             {
                 loadingRecMatches = true;
                 MainThread.BeginInvokeOnMainThread(() => LoadingDataFromServer = true);
-                var latestMatches = await SearchProfilesService.GetSearchedMatches(profileReligion, SelectedCaste.CasteId, ++setNo, setSize);
+                var latestMatches = await SearchProfilesService.GetSearchedMatches(profileReligion, SelectedCaste.CasteId, setNo + 1, setSize);
                 if (latestMatches == null)
                 {
                     return;
                 }
+                this.setNo = setNo;
                 // The total is taken from each response, so later pages stop when the list reaches
                 // it.
                 maxMatches = latestMatches.MaxMatches;
@@ -193,9 +194,9 @@ public partial class SearchViewmodel : ObservableObject
         {
             if (SelectedCaste != null && string.IsNullOrEmpty(MemberId))
             {
-                // The field is incremented before the call, so after the first page (0 → page 1)
-                // the next scroll passes 1 and asks for page 2.
-                await GetMatchesBasedOnCaste(++setNo, SetSize);
+                // After the first page (0 → page 1) the next scroll passes 1 and asks for page 2;
+                // a scroll skipped while a page loads, or a failed page, leaves setNo as it was.
+                await GetMatchesBasedOnCaste(setNo + 1, SetSize);
             }
 
         }
@@ -232,6 +233,7 @@ public partial class SearchViewmodel : ObservableObject
         {
             // Any failure while loading castes is reported with a short toast, and the screen
             // stays open.
+            MainThread.BeginInvokeOnMainThread(() => LoadingDataFromServer = false);
             var cancellationTokenSource = new CancellationTokenSource();
             string text = "Error while opening search screen. Try again.";
             ToastDuration duration = ToastDuration.Short;

@@ -8,7 +8,7 @@ namespace DorneVik.Views;
 public partial class EditProfileTitleViewCtrl : ContentView
 {
 
-    public static readonly BindableProperty TextToShowProperty = BindableProperty.Create(nameof(TextToShow), typeof(string), typeof(ShellTitleViewCtrl), null, BindingMode.TwoWay);
+    public static readonly BindableProperty TextToShowProperty = BindableProperty.Create(nameof(TextToShow), typeof(string), typeof(EditProfileTitleViewCtrl), null, BindingMode.TwoWay);
     public static readonly BindableProperty ServiceProviderProperty = BindableProperty.Create(nameof(ServiceProvider), typeof(IServiceProvider), typeof(EditProfileTitleViewCtrl), null, BindingMode.TwoWay);
 
     public RelayCommand UnregisterCommand { get; set; }

@@ -20,9 +20,8 @@ public partial class PaymentGatewayPage : ContentPage
     {
         OrderId = orderId;
         Amount = amount;
-        // Amount is formatted with the current culture, so the decimal separator in the query
-        // follows device settings.
-        string url = Constants.Constants.PGUrl + $"?orderid={OrderId}&amount={Amount}";
+        // The amount is written with a point as decimal separator, whatever the device's region.
+        string url = Constants.Constants.PGUrl + $"?orderid={OrderId}&amount={Amount.ToString(System.Globalization.CultureInfo.InvariantCulture)}";
         WebViewControl.Source = url;
     }
 

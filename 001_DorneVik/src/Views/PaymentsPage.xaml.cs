@@ -56,6 +56,8 @@ public partial class PaymentsPage : ContentPage
         var gatewayView = sender as PaymentGatewayPage;
         if (gatewayView is not null)
         {
+            // One order per gateway page: a later load of the same page creates none.
+            gatewayView.Loaded -= PaymentGatwayView_Loaded;
             var orderId = await Viewmodel.CreateNewOrder();
             if (!string.IsNullOrEmpty(orderId))
             {
