@@ -213,8 +213,7 @@ namespace DorneVik.Models
             {
                 // With the default DateOfBirth of DateTime.MinValue this yields a very large age,
                 // and a future date gives a negative or zero age.
-                var age = (int)((DateTime.Now - DateOfBirth).TotalDays / 365.242199);
-                return age;
+                return (int)((DateTime.Now - DateOfBirth).TotalDays / 365.242199);
             }
         }
 
