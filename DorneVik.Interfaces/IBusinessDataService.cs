@@ -42,12 +42,12 @@ namespace DorneVik.Interfaces
         Task<CookingChoices> GetCookingChoice(int choiceId);
         Task<EatingChoices> GetEatingChoice(int choiceId);
         Task<MoneyChoices> GetMoneyChoice(int moneyChoiceId);
-        Task<Religion> GetReligion(int religionIdId);
+        Task<Religion> GetReligion(int religionId);
         Task<string> GetDoshamName(int doshamId);
         /// <summary>
         /// Maps a dosham name back to its id, the reverse of GetDoshamName.
         /// </summary>
-        Task<int> GetDoshamIdByName(string d);
+        Task<int> GetDoshamIdByName(string doshamName);
         Task<List<Country>> GetCountries();
         Task<List<Country>> GetAllCountries();
         

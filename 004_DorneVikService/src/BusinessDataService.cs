@@ -270,7 +270,7 @@ namespace DorneVik.Service
             return heightName;
         }
 
-        public async Task<int> GetDoshamIdByName(string d)
+        public async Task<int> GetDoshamIdByName(string doshamName)
         {
             int id = -1;
             if (RegReligionInfo == null)
@@ -280,7 +280,7 @@ namespace DorneVik.Service
 
             if (RegReligionInfo != null)
             {
-                var dosham = RegReligionInfo.Doshams.FirstOrDefault(r => r.Name.ToLower() == d.ToLower());
+                var dosham = RegReligionInfo.Doshams.FirstOrDefault(r => r.Name.ToLower() == doshamName.ToLower());
 
                 if (dosham != null)
                 {
