@@ -59,7 +59,7 @@ namespace DorneVik.Service
 
                 var request = new RestRequest("allcountries", Method.Get);
 
-                RestResponse response = (RestResponse)await client.ExecuteAsync(request);
+                RestResponse response = await client.ExecuteAsync(request);
 
                 if (response.ErrorException != null)
                 {
@@ -93,7 +93,7 @@ namespace DorneVik.Service
 
                 var request = new RestRequest("countries", Method.Get);
 
-                RestResponse response = (RestResponse)await client.ExecuteAsync(request);
+                RestResponse response = await client.ExecuteAsync(request);
 
                 if (response.ErrorException != null)
                 {
@@ -130,7 +130,7 @@ namespace DorneVik.Service
 
             try
             {
-                RestResponse response = (RestResponse)await client.ExecuteGetAsync(request);
+                RestResponse response = await client.ExecuteGetAsync(request);
 
                 if (response.ErrorException != null)
                 {
@@ -220,7 +220,7 @@ namespace DorneVik.Service
 
                 var request = new RestRequest("ProfileStatus", Method.Get);
 
-                RestResponse response = (RestResponse)await client.ExecuteAsync(request);
+                RestResponse response = await client.ExecuteAsync(request);
 
                 if (response.ErrorException != null)
                 {
@@ -510,7 +510,7 @@ namespace DorneVik.Service
 
                 var request = new RestRequest("religionData", Method.Get);
 
-                RestResponse response = (RestResponse)await client.ExecuteAsync(request);
+                RestResponse response = await client.ExecuteAsync(request);
 
                 if (response.ErrorException != null)
                 {
@@ -546,7 +546,7 @@ namespace DorneVik.Service
 
                 var request = new RestRequest("habbits", Method.Get);
 
-                RestResponse response = (RestResponse)await client.ExecuteAsync(request);
+                RestResponse response = await client.ExecuteAsync(request);
 
                 if (response.ErrorException != null)
                 {
@@ -582,7 +582,7 @@ namespace DorneVik.Service
 
                 var request = new RestRequest("basicData", Method.Get);
 
-                RestResponse response = (RestResponse)await client.ExecuteAsync(request);
+                RestResponse response = await client.ExecuteAsync(request);
 
                 if (response.ErrorException != null)
                 {
@@ -618,7 +618,7 @@ namespace DorneVik.Service
 
                 var request = new RestRequest("educationOcc", Method.Get);
 
-                RestResponse response = (RestResponse)await client.ExecuteAsync(request);
+                RestResponse response = await client.ExecuteAsync(request);
 
                 if (response.ErrorException != null)
                 {

@@ -29,7 +29,7 @@ namespace DorneVik.Service
             var restRequest = new RestRequest().AddJsonBody(serialisedDeviceId);
             try
             {
-                var restResponse = await restClient.ExecutePostAsync(restRequest);
+                await restClient.ExecutePostAsync(restRequest);
             }
             catch (Exception)
             {

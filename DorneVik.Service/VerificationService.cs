@@ -33,7 +33,6 @@ namespace DorneVik.Service
         public async  Task<LoginDto> Login(LoginRequestDto loginRequestDto)
         {
             using var restClient = new RestClient(this.CreateRestClientOptions(VerificationAPIURL + LoginConst));
-            var serialisedLoginrequest = JsonConvert.SerializeObject(loginRequestDto);
             var restRequest = new RestRequest().AddJsonBody(loginRequestDto);
             try
             {               
@@ -101,8 +100,7 @@ namespace DorneVik.Service
                 {
                     throw new HttpRequestException(response.ErrorMessage, response.ErrorException, response.StatusCode);
                 }
-                var result = ((OTPVerifyStatus)response.Data);
-                return result;
+                return response.Data;
             }
             catch (Exception e)
             {
