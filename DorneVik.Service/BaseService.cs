@@ -15,15 +15,15 @@ namespace DorneVik.Service
 {
     public abstract class BaseService
     {
-        protected RestClientOptions CreateRestClientOptions(string v)
+        protected RestClientOptions CreateRestClientOptions(string baseUrl)
         {
-            var o = new RestClientOptions(v);
+            var options = new RestClientOptions(baseUrl);
 
-            o.RemoteCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
+            options.RemoteCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
             {
                 return sslPolicyErrors == SslPolicyErrors.None && ValidateCertificate(certificate);
             };
-            return o;
+            return options;
         }
 
         protected bool ValidateCertificate(X509Certificate? certificate)

@@ -214,9 +214,9 @@ namespace DorneVik.Service
 
             try
             {
-                RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
+                RestClientOptions options = CreateRestClientOptions(Constants.StaticDataURL);
 
-                using var client = new RestClient(o);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("ProfileStatus", Method.Get);
 
@@ -256,7 +256,7 @@ namespace DorneVik.Service
 
         public async Task<FamilyStatus> GetFamilyStatus(int familyStatusId)
         {
-            FamilyStatus heightName = null;
+            FamilyStatus familyStatus = null;
             if (RegistrationBasicInfo == null)
             {
                 await GetBasicRegistrationData();
@@ -264,10 +264,10 @@ namespace DorneVik.Service
 
             if (RegistrationBasicInfo != null)
             {
-                heightName = RegistrationBasicInfo.FamilyStatuses.FirstOrDefault(b => b.FamilyStatusId == familyStatusId);
+                familyStatus = RegistrationBasicInfo.FamilyStatuses.FirstOrDefault(b => b.FamilyStatusId == familyStatusId);
             }
 
-            return heightName;
+            return familyStatus;
         }
 
         public async Task<int> GetDoshamIdByName(string doshamName)
@@ -504,9 +504,9 @@ namespace DorneVik.Service
 
             try
             {
-                RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
+                RestClientOptions options = CreateRestClientOptions(Constants.StaticDataURL);
 
-                using var client = new RestClient(o);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("religionData", Method.Get);
 
@@ -540,9 +540,9 @@ namespace DorneVik.Service
 
             try
             {
-                RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
+                RestClientOptions options = CreateRestClientOptions(Constants.StaticDataURL);
 
-                using var client = new RestClient(o);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("habbits", Method.Get);
 
@@ -576,9 +576,9 @@ namespace DorneVik.Service
 
             try
             {
-                RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
+                RestClientOptions options = CreateRestClientOptions(Constants.StaticDataURL);
 
-                using var client = new RestClient(o);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("basicData", Method.Get);
 
@@ -612,9 +612,9 @@ namespace DorneVik.Service
 
             try
             {
-                RestClientOptions o = CreateRestClientOptions(Constants.StaticDataURL);
+                RestClientOptions options = CreateRestClientOptions(Constants.StaticDataURL);
 
-                using var client = new RestClient(o);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest("educationOcc", Method.Get);
 

@@ -6,31 +6,31 @@ namespace DorneVik.Service.Helpers
     public static class Helpers
     {       
 
-        public static string CalculateLastSeen(DateTime Dob)
+        public static string CalculateLastSeen(DateTime lastSeenDateTime)
         {
 
             try
             {
                 DateTime now = DateTime.UtcNow;
-                int days = now.Subtract(Dob).Days;
+                int days = now.Subtract(lastSeenDateTime).Days;
                 if (days > 0)
                 {
                     return $"{days} days";
                 }
 
-                int hours = now.Subtract(Dob).Hours;
+                int hours = now.Subtract(lastSeenDateTime).Hours;
                 if (hours > 0)
                 {
                     return $"{hours} hours";
                 }
 
-                int minutes = now.Subtract(Dob).Minutes;
+                int minutes = now.Subtract(lastSeenDateTime).Minutes;
                 if (minutes > 0)
                 {
                     return $"{minutes} minutes";
                 }
 
-                int seconds = now.Subtract(Dob).Seconds;
+                int seconds = now.Subtract(lastSeenDateTime).Seconds;
                 return $"{seconds} seconds";
             }
             catch (Exception ex)
