@@ -7,7 +7,7 @@ namespace DorneVik.Views;
 
 public partial class HomePage
 {
-	private sealed partial class cg
+	private sealed partial class ShortListedByMatchCard
 	{
 		internal object LoadDataTemplate()
 		{

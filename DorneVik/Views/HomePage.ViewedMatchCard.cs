@@ -9,7 +9,7 @@ namespace DorneVik.Views;
 
 public partial class HomePage : ContentPage
 {
-    private sealed partial class ch
+    private sealed partial class ViewedMatchCard
     {
         /// <summary>
         /// Builds one match card in code: a 320x160 bordered grid with the first photo on the left

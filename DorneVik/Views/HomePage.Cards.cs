@@ -63,22 +63,22 @@ public partial class HomePage : ContentPage
         Navigation.PushAsync(page);
     }
 
-    object LoadShortListedByMatchTemplate() => new cg(this).LoadDataTemplate();
+    object LoadShortListedByMatchTemplate() => new ShortListedByMatchCard(this).LoadDataTemplate();
 
-    object LoadViewedMatchTemplate() => new ch(this).LoadDataTemplate();
+    object LoadViewedMatchTemplate() => new ViewedMatchCard(this).LoadDataTemplate();
 
-    private sealed partial class cg
+    private sealed partial class ShortListedByMatchCard
     {
         readonly HomePage root;
 
-        internal cg(HomePage root) => this.root = root;
+        internal ShortListedByMatchCard(HomePage root) => this.root = root;
     }
 
-    private sealed partial class ch
+    private sealed partial class ViewedMatchCard
     {
         readonly HomePage root;
 
-        internal ch(HomePage root) => this.root = root;
+        internal ViewedMatchCard(HomePage root) => this.root = root;
     }
 
     /// <summary>
