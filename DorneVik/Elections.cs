@@ -1,4 +1,0 @@
-using DorneVik.Views;
-namespace DorneVik
-{
-}
