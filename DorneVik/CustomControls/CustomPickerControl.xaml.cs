@@ -27,7 +27,7 @@ public partial class CustomPickerControl : BasePopupPage
 
     public object SelectedItem
     {
-        get { return (object)GetValue(SelectedItemProperty); }
+        get { return GetValue(SelectedItemProperty); }
         set { SetValue(SelectedItemProperty, value); }
     }
     public IEnumerable ItemSource

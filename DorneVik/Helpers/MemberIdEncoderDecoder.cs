@@ -44,7 +44,7 @@ namespace DorneVik.Helpers
             {
                 var pos = (byte)c;
                 // Subtracting the code of '0' (48) via modulo maps '0' to 'A' through '9' to 'J'.
-                v.Append(alphabets[(int)pos % 48]);
+                v.Append(alphabets[pos % 48]);
             }
             return v.ToString();
         }

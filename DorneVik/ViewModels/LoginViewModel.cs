@@ -214,8 +214,7 @@ namespace DorneVik.ViewModels
             // Post-decrement: the current value is shown and then reduced by one. With 120 this
             // shows 02:00 and leaves 119 for the next tick.
             TimeSpan t = TimeSpan.FromSeconds((double)PhoneOTPTimerIncrement--);
-            string answer = t.ToString(@"mm\:ss");
-            return answer;
+            return t.ToString(@"mm\:ss");
         }
 
         public async Task<OTPVerifyStatus> VerifyOTPSentToPhone()
@@ -258,7 +257,7 @@ namespace DorneVik.ViewModels
                     await SecureStorage.Default.SetAsync("FN", userData.FirstName);
                     await SecureStorage.Default.SetAsync("LN", userData.LastName);
                     await SecureStorage.Default.SetAsync("ID", userData.ProfileId);//profileId
-                    await SecureStorage.Default.SetAsync("ReligionID", ((int)userData.ReligionId).ToString());
+                    await SecureStorage.Default.SetAsync("ReligionID", userData.ReligionId.ToString());
 
                     // This runs after the token and profile values are stored.
                     await BootstrapData.UpdateBootstrapValuesAsync();
@@ -413,8 +412,7 @@ namespace DorneVik.ViewModels
                     throw new ArgumentNullException();
                 }
                 //chk if provided number already exists
-                bool profileExists = await CustomerService.CheckIfProfileExists(PhoneNumber, PhoneCode.CountryId);
-                return profileExists;
+                return await CustomerService.CheckIfProfileExists(PhoneNumber, PhoneCode.CountryId);
             }
 
             catch (Exception)

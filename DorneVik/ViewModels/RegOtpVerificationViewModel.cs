@@ -326,9 +326,7 @@ namespace DorneVik.ViewModels
                 throw new ArgumentNullException();
             }
 
-            var result = await CustomerService.CheckIfProfileExists(PhoneNumber, PhoneCode.CountryId);
-
-            return result;
+            return await CustomerService.CheckIfProfileExists(PhoneNumber, PhoneCode.CountryId);
         }
 
         /// <summary>
