@@ -43,15 +43,15 @@ namespace DorneVik.Helpers
             {
                 Shell.Current.GoToAsync($"//LoginPage");
             }
-            else if (int.Parse(BootstrapData.Status) == 1)
+            else if (int.Parse(BootstrapData.Status) == (int)ProfileStatusEnum.Registered)
             {
                 Shell.Current.GoToAsync($"//RegPhotosPage");
             }
-            else if (int.Parse(BootstrapData.Status) == 2)
+            else if (int.Parse(BootstrapData.Status) == (int)ProfileStatusEnum.PhotosUploaded)
             {
                 Shell.Current.GoToAsync($"//RegVerificationDocPage");
             }
-            else if (int.Parse(BootstrapData.Status) == 3 || int.Parse(BootstrapData.Status) == 4)
+            else if (int.Parse(BootstrapData.Status) == (int)ProfileStatusEnum.IdUploaded || int.Parse(BootstrapData.Status) == (int)ProfileStatusEnum.Approved)
             {
                 Shell.Current.GoToAsync($"//LoggedInPage");
             }
@@ -78,15 +78,15 @@ namespace DorneVik.Helpers
                 BootstrapData.ClearBootstrapValues();
                 return;
             }
-            if (int.Parse(BootstrapData.Status) == 1)
+            if (int.Parse(BootstrapData.Status) == (int)ProfileStatusEnum.Registered)
             {
                 Shell.Current.GoToAsync($"//RegPhotosPage");
             }
-            else if (int.Parse(BootstrapData.Status) == 2)
+            else if (int.Parse(BootstrapData.Status) == (int)ProfileStatusEnum.PhotosUploaded)
             {
                 Shell.Current.GoToAsync($"//RegVerificationDocPage");
             }
-            else if (int.Parse(BootstrapData.Status) == 3)
+            else if (int.Parse(BootstrapData.Status) == (int)ProfileStatusEnum.IdUploaded)
             {
                 Shell.Current.GoToAsync($"//LoggedInPage");
             }

@@ -98,7 +98,7 @@ namespace DorneVik.ViewModels
 
                 //For paid men and All gender view - 
                 //This code block takes care of opening profile from the match set & refresh and go new people link
-                ShowPictures = !NotPaidForThisMatch || int.Parse(BootstrapData.GenderId) == 2;
+                ShowPictures = !NotPaidForThisMatch || int.Parse(BootstrapData.GenderId) == (int)Generators.enGender.Female;
 
                 IsPaidMember = ProfileDetailsModel.PaidMembershipId > 0;
             }
@@ -147,11 +147,11 @@ namespace DorneVik.ViewModels
 
                     NotPaidForThisMatch = ProfileDetailsModel.PhoneNumber.Contains("*****");
                     IsPaidMember = ProfileDetailsModel.PaidMembershipId > 0;
-                    ShowPictures = !NotPaidForThisMatch || int.Parse(BootstrapData.GenderId) == 2;
+                    ShowPictures = !NotPaidForThisMatch || int.Parse(BootstrapData.GenderId) == (int)Generators.enGender.Female;
 
                     // For GenderId 1, a now-unlocked match sends "ShowPicture" with the member id
                     // so subscribers can load that profile's photos.
-                    if (int.Parse(BootstrapData.GenderId) == 1
+                    if (int.Parse(BootstrapData.GenderId) == (int)Generators.enGender.Male
                             && NotPaidForThisMatch == false)
                     {
                         MessagingCenter.Send(this, "ShowPicture", ProfileDetailsModel.MemberId);

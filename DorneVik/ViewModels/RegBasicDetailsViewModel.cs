@@ -113,7 +113,7 @@ namespace DorneVik.ViewModels
             if (this.RegBusinessData != null && this.RegBusinessData.BasicBusinessData != null)
             {
                 // FirstOrDefault leaves SelectedGender null if the list has no matching id.
-                this.SelectedGender = value ? this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == 1) : this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == 2);
+                this.SelectedGender = value ? this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == (int)Generators.enGender.Male) : this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == (int)Generators.enGender.Female);
             }
         }
 
@@ -125,7 +125,7 @@ namespace DorneVik.ViewModels
             }
 
             // Mirrors the male handler, so whichever flag changed last decides SelectedGender.
-            this.SelectedGender = !value ? this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == 1) : this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == 2);
+            this.SelectedGender = !value ? this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == (int)Generators.enGender.Male) : this.RegBusinessData.BasicBusinessData.Genders.FirstOrDefault(g => g.GenderId == (int)Generators.enGender.Female);
         }
     }
 }

@@ -309,7 +309,7 @@ namespace DorneVik.ViewModels
             initialized = true;
             // Picks the default dialling country by a fixed id. PhoneCode stays null if the list
             // has no such entry.
-            PhoneCode = RegBusinessData.BasicBusinessData.Countries.FirstOrDefault(c => c.CountryId == 115);
+            PhoneCode = RegBusinessData.BasicBusinessData.Countries.FirstOrDefault(c => c.CountryId == (int)CountryType.USA);
             // CanExecute blocks verifying again after approval. The predicate is only re-evaluated
             // when NotifyCanExecuteChanged is called.
             VerifyPhoneCommand = new RelayCommand(VerifyOTPSentToPhone, () => PhoneVerificationStatus != OTPVerifyStatus.APPROVED);

@@ -105,7 +105,7 @@ public partial class SearchViewmodel : ObservableObject
                     {
                         // The picture shows only for profiles viewed before, or for every profile
                         // when the member's GenderId is 2.
-                        profile.ShowProfilePic = (profile.ProfileViewedBefore || int.Parse(BootstrapData.GenderId) == 2);
+                        profile.ShowProfilePic = (profile.ProfileViewedBefore || int.Parse(BootstrapData.GenderId) == (int)Generators.enGender.Female);
                         SearchedProfiles.Add(profile);
                         SearchResultsVisible = true;
                         // An ID search clears the caste so its change handler and the scroll
@@ -167,7 +167,7 @@ public partial class SearchViewmodel : ObservableObject
                     {
                         foreach (var profile in latestMatches.Matches)
                         {
-                            profile.ShowProfilePic = (profile.ProfileViewedBefore || int.Parse(BootstrapData.GenderId) == 2);
+                            profile.ShowProfilePic = (profile.ProfileViewedBefore || int.Parse(BootstrapData.GenderId) == (int)Generators.enGender.Female);
                             SearchedProfiles.Add(profile);
                         }
                         SearchResultsCount = SearchedProfiles.Count();
