@@ -21,13 +21,13 @@ namespace DorneVik.Helpers
             // The first two characters are taken as the prefix and replaced with "TA"; each letter
             // then becomes its index, so "TABCD" gives "TA123".
             string tarStr = stringInput.Substring(2);
-            var v = new StringBuilder("TA");
+            var memberIdBuilder = new StringBuilder("TA");
             foreach (var c in tarStr)
             {
-                var t = Array.IndexOf(alphabets, c);
-                v.Append(t.ToString());
+                var digit = Array.IndexOf(alphabets, c);
+                memberIdBuilder.Append(digit.ToString());
             }
-            return v.ToString();
+            return memberIdBuilder.ToString();
         }
 
         /// <summary>
@@ -39,14 +39,14 @@ namespace DorneVik.Helpers
         {
             // The text after the first "TA" is encoded, case-insensitively.
             string tarStr = memberId.ToUpper().Split("TA")[1];
-            var v = new StringBuilder("TA");
+            var memberIdBuilder = new StringBuilder("TA");
             foreach (var c in tarStr)
             {
                 var pos = (byte)c;
                 // Subtracting the code of '0' (48) via modulo maps '0' to 'A' through '9' to 'J'.
-                v.Append(alphabets[pos % 48]);
+                memberIdBuilder.Append(alphabets[pos % 48]);
             }
-            return v.ToString();
+            return memberIdBuilder.ToString();
         }
         #endregion
 

@@ -213,8 +213,8 @@ namespace DorneVik.ViewModels
         {
             // Post-decrement: the current value is shown and then reduced by one. With 120 this
             // shows 02:00 and leaves 119 for the next tick.
-            TimeSpan t = TimeSpan.FromSeconds((double)PhoneOTPTimerIncrement--);
-            return t.ToString(@"mm\:ss");
+            TimeSpan timeSpan = TimeSpan.FromSeconds((double)PhoneOTPTimerIncrement--);
+            return timeSpan.ToString(@"mm\:ss");
         }
 
         public async Task<OTPVerifyStatus> VerifyOTPSentToPhone()

@@ -55,12 +55,12 @@ public partial class RegEducationOccViewModel : ObservableObject
         try
         {
             LoadingDataFromServer = true;
-            var countrResp = await BusinessDataService.GetAllCountries();
+            var countries = await BusinessDataService.GetAllCountries();
             try
             {
-                if (countrResp != null && countrResp.Any())
+                if (countries != null && countries.Any())
                 {
-                    RegBusinessData.BasicBusinessData.Countries = countrResp.ToList();
+                    RegBusinessData.BasicBusinessData.Countries = countries.ToList();
                 }
             }
             catch (Exception)

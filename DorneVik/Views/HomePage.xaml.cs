@@ -285,7 +285,7 @@ namespace DorneVik.Views
 
 
 
-        private void matchEdgeTapGestureRecognizer_Tappedqwq(object? sender, EventArgs e)
+        private void matchEdgeTapGestureRecognizer_Tapped(object? sender, EventArgs e)
         {
         }
 

@@ -6,7 +6,7 @@ namespace DorneVik.Views;
 
 public partial class RegVerificationDocPage : ContentPage
 {
-    bool addingPic1 = false;
+    bool addingPic = false;
     public RegDocVerificationViewModel ViewModel { get; }
 
     /// <summary>
@@ -26,12 +26,12 @@ public partial class RegVerificationDocPage : ContentPage
     {
         // Blocks a second picker while one is open; finally clears the flag even on early return
         // or error.
-        if (addingPic1)
+        if (addingPic)
             return;
 
         try
         {
-            addingPic1 = true;
+            addingPic = true;
             var bytes = await GetImage(this);
             if (bytes is null)
                 return;
@@ -46,7 +46,7 @@ public partial class RegVerificationDocPage : ContentPage
         }
         finally
         {
-            addingPic1 = false;
+            addingPic = false;
         }
     }
 

@@ -64,9 +64,9 @@ public partial class SearchPage : ContentPage
         queryattribute.Add("profileId", item.MemberId);
         // The page is pushed directly rather than through Shell routing, so the profileId query is
         // applied by hand before it shows.
-        var page1 = ServiceProivider.GetService<ProfileDetails>();
-        (page1.BindingContext as ProfileDetailsViewModel).ApplyQueryAttributes(queryattribute);
-        Navigation.PushAsync(page1);
+        var profileDetailsPage = ServiceProivider.GetService<ProfileDetails>();
+        (profileDetailsPage.BindingContext as ProfileDetailsViewModel).ApplyQueryAttributes(queryattribute);
+        Navigation.PushAsync(profileDetailsPage);
     }
 
     private bool ValidateData()
