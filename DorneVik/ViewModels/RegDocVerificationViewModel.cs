@@ -40,7 +40,7 @@ namespace DorneVik.ViewModels
                 // The status is stored only when the service took the document.
                 if (!response)
                     return false;
-                await Microsoft.Maui.Storage.SecureStorage.Default.SetAsync("status", 3.ToString());
+                await Microsoft.Maui.Storage.SecureStorage.Default.SetAsync("status", ((int)ProfileStatusEnum.IdUploaded).ToString());
                 await DorneVik.Models.Helpers.BootstrapData.UpdateBootstrapValuesAsync();
 
                 return response;

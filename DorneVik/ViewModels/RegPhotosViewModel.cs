@@ -42,7 +42,7 @@ namespace DorneVik.ViewModels
                 if (!res)
                     return false;
                 ///update secure storage
-                await Microsoft.Maui.Storage.SecureStorage.Default.SetAsync("status", 2.ToString());
+                await Microsoft.Maui.Storage.SecureStorage.Default.SetAsync("status", ((int)ProfileStatusEnum.PhotosUploaded).ToString());
                 await BootstrapData.UpdateBootstrapValuesAsync();
 
                 return res;
